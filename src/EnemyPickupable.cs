@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty marker component, found by type.
+/// </summary>
+public class EnemyPickupable : MonoBehaviour {
+
+}

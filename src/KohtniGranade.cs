@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class KohtniGranade : MonoBehaviour {
+	[SerializeField]
+	private Animator anim;
+	[SerializeField]
+	private SpriteRenderer spr;
+	[SerializeField]
+	private BoxCollider2D box;
+	[SerializeField]
+	private Rigidbody2D rigid;
+
+	public float upVelocity;
+	public float floatTime;
+	public float followVelocity;
+
+	private float countTime;
+
+	void Start(){
+		Begin ();
+	}
+
+	/// <summary>
+	/// Starts moving straight up at upVelocity.
+	/// </summary>
+	void Begin(){
+		rigid.velocity = new Vector2 (0, upVelocity);
+	}
+
+
+	void Update(){
+		// countTime gets this frame's delta, not a running total, so it only passes floatTime when
+		// a single frame is that long.
+		countTime = Time.deltaTime;
+		if (countTime > floatTime) {
+			
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class Respawn : MonoBehaviour {
+	
+	
+	public GameObject init;
+
+	[HideInInspector]
+	public BasicPlayer player;
+	
+	
+	public void setPosition (Vector3 nPos) {
+		// Keeps the init object's offset from this marker after the move.
+		Vector3 prevDist = init.transform.position - transform.position;
+		
+		transform.position = nPos + prevDist;
+		
+		
+	}
+	public void destroySelf () {
+		
+		Destroy(gameObject);
+		
+	}
+	public void activatePlayer () {
+		player.reactivate();
+	}
+	
+	
+	
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Value : MonoBehaviour {
+	public Text t1;
+
+	/// <summary>
+	/// Meant as a slider callback; concatenating with an empty string turns the float into text.
+	/// </summary>
+	public void setValue(Slider t2) {
+		t1.text = t2.value + string.Empty;
+	}
+}
