@@ -1,5 +1,5 @@
 using UnityEngine;
-using ExtensionMethods.LayerMaskExtensions;
+using ExtensionMethods;
 
 [System.Serializable]
 public class EnemProj

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Sits on the child of a weapon box prefab. The first player touching it takes weapon with ammo,
+/// or with the weapon's whole ammo for the player's upgrade level when maxAmmo, and the box goes.
+/// </summary>
+public class PickupableWeapon : MonoBehaviour {
+
+	public int weapon = 2;
+	public int ammo;
+	public bool maxAmmo = true;
+
+	void OnTriggerEnter2D (Collider2D col) {
+		BasicPlayer player = col.GetComponent<BasicPlayer> ();
+		if (player == null)
+			return;
+		int a = ammo;
+		if (maxAmmo) {
+			PlayerData d = GameManager.gManager.savedPlayers [player.PlayerId];
+			a = EnemFunc.getWeaponMaxAmmo (weapon, d.getWeaponUpgrades (weapon).ammoUpgrade);
+		}
+		player.takeWeapon (weapon, a);
+		Destroy (transform.parent.gameObject);
+	}
+}
