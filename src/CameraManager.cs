@@ -86,6 +86,7 @@ public class CameraManager : MonoBehaviour {
 			GameManager.gManager.camara = camara;
 			GameManager.gManager.shake = shake;
 			GameManager.gManager.fx = fx;
+			GameManager.gManager.cameraManager = this;
 		}
 
 		// The score sequence starts at its first state, but it only runs once isShowScore is set.

@@ -95,6 +95,15 @@ namespace UnityEngine
 				if (!before.Contains(go) && go.transform.parent == null) AwakeTree(go);
 		}
 
+		/// Makes an object a prefab: an asset outside the scene, never updated, found or unloaded,
+		/// that Instantiate copies into the scene.
+		public static GameObject Prefab(GameObject go)
+		{
+			foreach (GameObject d in GameObject.Descendants(go)) { GameObject.all.Remove(d); d.asset = true; }
+			go.keepOnLoad = true;
+			return go;
+		}
+
 		static void Call(string message)
 		{
 			foreach (GameObject go in GameObject.all.ToArray())

@@ -81,7 +81,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> all = new List<GameObject>();
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();
-		[NonSerialized] internal bool keepOnLoad;
+		[NonSerialized] internal bool keepOnLoad, asset;
 		[NonSerialized] bool active = true;
 		public int layer;
 		public string tag = "Untagged";
@@ -124,6 +124,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
+			Cloner.FillDefaults(c);
 			components.Add(c);
 			if (activeInHierarchy && !Host.building) Host.Activate(c);
 			return c;
@@ -432,6 +433,29 @@ namespace UnityEngine
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 
+		/// Unity's serializer leaves no kept array, list, string or serializable class field null:
+		/// a new component has them empty, as the editor would save it.
+		internal static void FillDefaults(object o, int depth = 0)
+		{
+			if (depth > 7) return;
+			for (Type t = o.GetType(); t != null && t.Assembly != stubs && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Flags))
+				{
+					if (!Kept(f) || f.GetValue(o) != null) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(o, "");
+					else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false)
+						&& !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object v = Activator.CreateInstance(ft);
+						FillDefaults(v, depth + 1);
+						f.SetValue(o, v);
+					}
+				}
+		}
+
 		static void CopyFields(object src, object dst, Dictionary<object, object> map)
 		{
 			for (Type t = src.GetType(); t != null && t != typeof(object); t = t.BaseType)
@@ -458,7 +482,13 @@ namespace UnityEngine
 				foreach (object o in (IList)v) c.Add(CopyValue(o, map));
 				return c;
 			}
-			if (type.IsValueType) return v;
+			if (type.IsValueType)
+			{
+				// the game's own structs: their references are mapped like a class's
+				if (type.Assembly == stubs || type.Assembly == typeof(object).Assembly) return v;
+				CopyFields(v, v, map);
+				return v;
+			}
 			if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type))
 			{
 				object c = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type)

@@ -74,6 +74,7 @@ namespace UnityEngine
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
 				localScl = new Vector3(ps.x == 0 ? 0 : scl.x / ps.x, ps.y == 0 ? 0 : scl.y / ps.y, ps.z == 0 ? 0 : scl.z / ps.z);
 			}
+			if (p != null && p.gameObject.asset && !gameObject.asset) Host.Prefab(gameObject).keepOnLoad = false;
 			Host.HierarchyActivityChanged(gameObject, before);
 		}
 		public Transform Find(string n)
