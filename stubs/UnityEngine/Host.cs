@@ -85,14 +85,13 @@ namespace UnityEngine
 		/// Builds objects as a scene load does: their fields are set before any Awake runs.
 		public static void Build(Action builder)
 		{
-			List<GameObject> before = new List<GameObject>(GameObject.all);
 			bool was = building;
 			building = true;
 			try { builder(); }
 			finally { building = was; }
 			if (was) return;
 			foreach (GameObject go in GameObject.all.ToArray())
-				if (!before.Contains(go) && go.transform.parent == null) AwakeTree(go);
+				if (go.transform.parent == null) AwakeTree(go);
 		}
 
 		/// Makes an object a prefab: an asset outside the scene, never updated, found or unloaded,
