@@ -68,8 +68,9 @@ public class ProjectileTests
 		Vector2 gone = missile.transform.position;
 		Assert.True(gone.x > 0.5f && gone.y < -0.3f);
 		World.Run(1f);
-		Assert.Equal(3f, missile.transform.position.x, 1);
-		Assert.Equal(-2f, missile.transform.position.y, 1);
+		// a hit jitters the bullet by up to 0.12
+		Assert.InRange(missile.transform.position.x, 2.85f, 3.15f);
+		Assert.InRange(missile.transform.position.y, -2.15f, -1.85f);
 		Assert.True(missile.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hit"));
 	}
 
