@@ -8,6 +8,7 @@ using UnityEngine;
  * it's assume that this item is static up until the first frame
  * */
 using Rewired;
+using UnityEngine.EventSystems;
 public class BasicMenuItem : MonoBehaviour {
 
 	/*(e.g. if the button is left will
@@ -34,12 +35,27 @@ public class BasicMenuItem : MonoBehaviour {
 	
 	}
 	
+	static int movedInFrame = -1;
+
+	/// <summary>
+	/// Moves the UI cursor from this item, when it holds it, onto next; once a frame, so the item
+	/// reached does not pass it on in the same frame.
+	/// </summary>
+	void moveTo(BasicMenuItem next){
+		EventSystem events = EventSystem.current;
+		if (events == null || events.currentSelectedGameObject != gameObject || movedInFrame == Time.frameCount)
+			return;
+		movedInFrame = Time.frameCount;
+		events.SetSelectedGameObject(next.gameObject);
+	}
+
 	// Update is called once per frame
 	void Update () {
 	
 		if(rePlayer.GetAxisRaw("Horizontal") > 0){
 			for(int i = 0 ; i< nextMenuItems.Length; ++i){
 				if (nextMenuItems[i].button == MenuItemClass.NextButton.RIGHT){
+					moveTo(nextMenuItems[i].item);
 				}
 					
 			}
@@ -48,6 +64,7 @@ public class BasicMenuItem : MonoBehaviour {
 		if(rePlayer.GetAxisRaw("Horizontal")< 0){
 			for(int i = 0 ; i< nextMenuItems.Length; ++i){
 				if (nextMenuItems[i].button == MenuItemClass.NextButton.LEFT){
+					moveTo(nextMenuItems[i].item);
 				}
 
 			}
@@ -56,6 +73,7 @@ public class BasicMenuItem : MonoBehaviour {
 		if(rePlayer.GetAxisRaw("Vertical") > 0){
 			for(int i = 0 ; i< nextMenuItems.Length; ++i){
 				if (nextMenuItems[i].button == MenuItemClass.NextButton.UP){
+					moveTo(nextMenuItems[i].item);
 				}
 
 			}
@@ -64,6 +82,7 @@ public class BasicMenuItem : MonoBehaviour {
 		if(rePlayer.GetAxisRaw("Vertical")< 0){
 			for(int i = 0 ; i< nextMenuItems.Length; ++i){
 				if (nextMenuItems[i].button == MenuItemClass.NextButton.DOWN){
+					moveTo(nextMenuItems[i].item);
 				}
 
 			}

@@ -111,7 +111,7 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && mb.started && mb.enabled && !mb.destroyed && go.activeInHierarchy)
+					if (mb != null && mb.started && mb.enabled && !mb.destroyed && go.activeInHierarchy && mb.reenabledFrame != frame)
 						Messages.Call(mb, message);
 				}
 			}
@@ -179,6 +179,8 @@ namespace UnityEngine
 			b.enabledCalled = true;
 			MonoBehaviour mb = b as MonoBehaviour;
 			if (mb == null) return;
+			// a started behaviour enabled again waits for the next frame's updates
+			if (mb.started) mb.reenabledFrame = frame;
 			Messages.Call(mb, "OnEnable");
 			if (!mb.started) pendingStart.Add(mb);
 		}
@@ -334,6 +336,7 @@ namespace UnityEngine
 		}
 
 		public bool useGUILayout;
+		[NonSerialized] internal int reenabledFrame = -1;
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{

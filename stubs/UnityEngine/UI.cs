@@ -35,9 +35,10 @@ namespace UnityEngine.EventSystems
 	public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
 
 	/// The UI's current selection.
-	public class EventSystem : Behaviour
+	public class EventSystem : MonoBehaviour
 	{
 		public static EventSystem current;
+		void OnEnable() { current = this; }
 		GameObject selected;
 		public GameObject currentSelectedGameObject { get { return selected; } }
 		public void SetSelectedGameObject(GameObject go) { selected = go; }
