@@ -25,6 +25,8 @@ public static class Clips
 		new ClipEvent { owner = typeof(PlayerEvents), state = "Granade", method = "endShoot" },
 		new ClipEvent { owner = typeof(PlayerEvents), state = "Box", method = "throwAmmo" },
 		new ClipEvent { owner = typeof(PlayerEvents), state = "Box", method = "endShoot" },
+		new ClipEvent { owner = typeof(Respawn), state = "Idle", method = "activatePlayer" },
+		new ClipEvent { owner = typeof(Respawn), state = "Idle", method = "destroySelf" },
 	};
 
 	static readonly Dictionary<Animator, float> seen = new Dictionary<Animator, float>();

@@ -265,14 +265,13 @@ public class BasicPlayer : MonoBehaviour {
 		d.life -= damage;
 		anim.SetTrigger ("Damage");
 		if (d.life < 0)
-			setDead ();
+			setOut ();
 	}
 
 	/// <summary>
-	/// Out: life -1 and dead, off the camera. A respawn prefab, when given, brings it back through
-	/// Respawn.activatePlayer.
+	/// Out: life -1 and dead, off the camera.
 	/// </summary>
-	public void setDead () {
+	void setOut () {
 		PlayerData d = data;
 		d.life = -1;
 		d.dead = true;
@@ -280,6 +279,14 @@ public class BasicPlayer : MonoBehaviour {
 		anim.SetTrigger ("Die");
 		rigid.velocity = Vector2.zero;
 		GameManager.gManager.camara.RemoveCameraTarget (transform);
+	}
+
+	/// <summary>
+	/// A joining player starts out; the respawn prefab, when given, brings it in through
+	/// Respawn.activatePlayer.
+	/// </summary>
+	public void setDead () {
+		setOut ();
 		if (respawnPrefab != null) {
 			respawn = ((GameObject)Instantiate (respawnPrefab, transform.position, Quaternion.identity)).GetComponent<Respawn> ();
 			respawn.player = this;
