@@ -35,7 +35,7 @@ public class BlockChunk : Chunk
 
     #endregion
 
-    public void Begin()
+    public override void Begin()
     {
         if (beginSpawn || endSpawn)
             return;
@@ -65,7 +65,7 @@ public class BlockChunk : Chunk
         }
     }
 
-    public void BeginCol()
+    public override void BeginCol()
     {
         if (beginSpawn || endSpawn)
             return;
@@ -85,7 +85,7 @@ public class BlockChunk : Chunk
         beginSpawn = false;
     }
 
-    public void actAfterBegin()
+    public override void actAfterBegin()
     {
         bool finish = true;
         int localEnemiesCount = 0;

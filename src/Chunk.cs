@@ -187,7 +187,7 @@ public class Chunk : MonoBehaviour {
 	/// The camera lock is applied before the guard, so it is set again on every call, even after
 	/// spawning.
 	/// </summary>
-	public void BeginCol(){
+	public virtual void BeginCol(){
         setCameraBlock();
 		if(beginSpawn || endSpawn) return;
         calcCapSyveren();

@@ -213,7 +213,7 @@ namespace UnityEngine
 		internal static void HierarchyActivityChanged(GameObject go, bool before)
 		{
 			bool after = go.activeInHierarchy;
-			if (before == after || building) return;
+			if (before == after || building || go.asset) return;
 			foreach (GameObject d in GameObject.Descendants(go))
 			{
 				if (!ActiveBelow(d, go)) continue;

@@ -126,7 +126,7 @@ namespace UnityEngine
 			c.go = this;
 			Cloner.FillDefaults(c);
 			components.Add(c);
-			if (activeInHierarchy && !Host.building) Host.Activate(c);
+			if (activeInHierarchy && !Host.building && !asset) Host.Activate(c);
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
