@@ -52,7 +52,7 @@ public class EnemiesDatabase : ScriptableObject
         for(int i=0;i<specialGokhans.Length;i++)
         {
             rand -= specialGokhans[i].prob;
-            if(rand<=0)
+            if(rand<=0 && specialGokhans[i].prob > 0)
                 return specialGokhans[i].syveren;
         }
 
