@@ -8,10 +8,11 @@ public class SoundPlayerLoop : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		// Asks for the looped sound every frame while visible.
+		// Holds one looped source while visible.
 		if(spr.isVisible)
 		{
-			aSource = AudioManager.aManager.playSoundLooped(sound);
+			if(aSource == null)
+				aSource = AudioManager.aManager.playSoundLooped(sound);
 		}
 		else
 		{
