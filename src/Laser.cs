@@ -277,7 +277,7 @@ public class Laser : MonoBehaviour
 						if(playerID!=-1)
 							hits[hitId].transform.SendMessage ("setDamageId", playerID, SendMessageOptions.DontRequireReceiver);
 						hits[hitId].collider.SendMessage("DamageTypes",damageType,SendMessageOptions.DontRequireReceiver);
-						hits[hitId].collider.SendMessage("Damage",totalDamage, SendMessageOptions.DontRequireReceiver);
+						hits[hitId].collider.SendMessage("Damage",(int)totalDamage, SendMessageOptions.DontRequireReceiver);
 						hitCont = 0;
 						if(discountTo!=null)
 							discountTo.SendMessage(message,SendMessageOptions.DontRequireReceiver);
@@ -350,7 +350,7 @@ public class Laser : MonoBehaviour
 							if(playerID!=-1)
 								hit.collider.SendMessage ("setDamageId", playerID, SendMessageOptions.DontRequireReceiver);
 							hit.collider.SendMessage("DamageTypes",damageType,SendMessageOptions.DontRequireReceiver);
-							hit.collider.SendMessage("Damage",totalDamage, SendMessageOptions.DontRequireReceiver);
+							hit.collider.SendMessage("Damage",(int)totalDamage, SendMessageOptions.DontRequireReceiver);
 						}
 						hitCont = 0;
 						if(discountTo!=null)

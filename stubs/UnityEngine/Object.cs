@@ -347,6 +347,11 @@ namespace UnityEngine
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 				throw;
 			}
+			catch (ArgumentException)
+			{
+				Debug.LogError("Failed to call function " + name + " of class " + target.GetType().Name + ": wrong parameter type");
+				return true;
+			}
 			IEnumerator routine = result as IEnumerator;
 			if (routine != null && target is MonoBehaviour) ((MonoBehaviour)target).StartCoroutine(routine);
 			return true;
