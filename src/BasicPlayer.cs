@@ -120,6 +120,8 @@ public class BasicPlayer : MonoBehaviour {
 			return;
 		if (rePlayer.GetButtonDown ("Shoot")) {
 			shooting = true;
+			// The sword's combo holds the player still until setMoveTrue or endCombo.
+			canMove = currentWeapon != 1;
 			anim.SetInteger ("Weapon", currentWeapon);
 			anim.SetTrigger ("Shoot");
 		} else if (rePlayer.GetButtonDown ("Granade") && special > 0) {

@@ -161,4 +161,63 @@ public class PlayerTests
 		Assert.Equal(25, World.Saved().tempCredits);
 		Assert.True(root == null);
 	}
+
+	[Fact]
+	public void TheClipEventsFireABoomerangSpendAmmoAndFreeTheSwordsCombo()
+	{
+		BasicPlayer player = Player();
+		GameObject prefab = null;
+		Host.Build(() =>
+		{
+			prefab = Host.Prefab(new GameObject("Boomerang"));
+			prefab.AddComponent<Rigidbody2D>().isKinematic = true;
+			prefab.AddComponent<BoxCollider2D>().isTrigger = true;
+			Boomerang b = prefab.AddComponent<Boomerang>();
+			b.anim = prefab.AddComponent<Animator>();
+			b.velocity = 8f;
+			b.advanceTime = 0.3f;
+			b.limitTime = 3f;
+			BulletsDatabase db = ScriptableObject.CreateInstance<BulletsDatabase>();
+			db.bulletsList = new[] { new BulletsDatabase.BulletList { bullet = Scenes.BulletPrefab("Shot", "Bullet", "Enemy", 10f, 1), numberOfInstances = 3 },
+				new BulletsDatabase.BulletList { bullet = prefab, numberOfInstances = 1 } };
+			Scenes.Set(new GameObject("Bullets").AddComponent<BulletManager>(), "database", db);
+		});
+		World.Step();
+		PlayerData d = World.Saved();
+		d.weapon1 = 4;
+		d.ammo1 = 10;
+		World.Step();
+		GameObject body = player.anim.gameObject;
+
+		World.Press(KeyCode.LeftArrow, 0.1f);
+		body.SendMessage("FireBoomerang", 1);
+		Boomerang thrown = BulletManager.bManager.bullets[1].instances[0].GetComponent<Boomerang>();
+		Assert.True(thrown.gameObject.activeSelf);
+		Assert.Same(player.transform, thrown.target);
+		Assert.Equal(0, thrown.playerID);
+		Assert.False(thrown.goUp);
+		Assert.True(thrown.GetComponent<Rigidbody2D>().velocity.x < 0f);
+		Assert.Equal(9, d.ammo1);
+		body.SendMessage("useMultipleAmmo", 3);
+		Assert.Equal(6, d.ammo1);
+		body.SendMessage("playWeaponSound", 0);
+		Assert.Contains(AudioManager.aManager.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip == player.weaponSounds[0]);
+
+		d.weapon1 = 0;
+		World.Step();
+		Assert.Equal(1, player.currentWeapon);
+		Vector3 at = player.transform.position;
+		player.anim.SetTrigger("Idle");
+		World.Hold(KeyCode.X, true);
+		World.Step();
+		World.Hold(KeyCode.X, false);
+		World.Press(KeyCode.RightArrow, 0.3f);
+		Assert.Equal(at.x, player.transform.position.x, 2);
+		body.SendMessage("setMoveTrue");
+		World.Press(KeyCode.RightArrow, 0.3f);
+		Assert.True(player.transform.position.x > at.x + 1f);
+		body.SendMessage("endCombo");
+		World.Press(KeyCode.X);
+		Assert.True(player.anim.GetCurrentAnimatorStateInfo(0).IsName("Shoot"));
+	}
 }
