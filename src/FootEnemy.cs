@@ -127,7 +127,7 @@ public class FootEnemy : BasicEntity
     {
         target = null;
         Rect sr = GameManager.gManager.camara.screenRect;
-        RaycastHit2D[] rays = Physics2D.BoxCastAll(sr.center, sr.size, 0, Vector2.up, 0.05f, LayerMask.NameToLayer("Pickupables"));
+        RaycastHit2D[] rays = Physics2D.BoxCastAll(sr.center, sr.size, 0, Vector2.up, 0.05f, LayerMask.GetMask("Pickupables"));
         foreach (RaycastHit2D ray in rays)
         {
             if (ray.collider.gameObject.GetComponentInChildren<EnemyPickupable>() != null)
@@ -948,9 +948,11 @@ public class FootEnemy : BasicEntity
     {
         if(target != null)
         {
-            // The enemy walks straight toward the target on x only. It goes back to engaging once
-            // the target is gone.
-            if (target.transform.position.x > transform.position.x)
+            // The enemy walks straight toward the target on x only, and takes it on reaching it.
+            // It goes back to engaging once the target is gone.
+            if (Mathf.Abs(target.transform.position.x - transform.position.x) <= box.size.x / 2)
+                ObtainItem(target.GetComponentInChildren<EnemyPickupable>());
+            else if (target.transform.position.x > transform.position.x)
             {
                 if(!flipped) Flip();
                 rigid.velocity = new Vector2(moveVelocity, rigid.velocity.y);
@@ -969,9 +971,13 @@ public class FootEnemy : BasicEntity
         }
     }
 
+    /// <summary>
+    /// Takes the item: the object carrying ep leaves the level.
+    /// </summary>
     public void ObtainItem(EnemyPickupable ep)
     {
-
+        Destroy(target);
+        target = null;
     }
 
     public override void Die()

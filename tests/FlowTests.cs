@@ -40,7 +40,7 @@ public class FlowTests
 		for (int i = 0; i < 30; i++) { World.Step(); texts.Add(text.text); }
 		Assert.Equal(new HashSet<string> { "Loading", "Loading.", "Loading..", "Loading..." }, texts);
 		Assert.Equal(1f, text.color.a, 2);
-		Assert.Equal(1f, display[0].GetComponent<SpriteRenderer>().color.a, 2);
+		Assert.Equal(1f, display[0].GetComponentInChildren<SpriteRenderer>().color.a, 2);
 		Assert.True(GameManager.gManager.loading);
 
 		World.Run(2.5f);

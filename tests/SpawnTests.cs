@@ -44,18 +44,18 @@ public class SpawnTests
 		Assert.False(a.flipped);
 		Assert.True(b.flipped);
 		Assert.True(b.transform.localScale.x < 0f);
-		Assert.Equal(7, a.GetComponent<SpriteRenderer>().sortingOrder);
+		Assert.Equal(7, a.GetComponentInChildren<SpriteRenderer>().sortingOrder);
 		Assert.True(a.canDetectEnemy);
 		Assert.False(b.canDetectEnemy);
-		Assert.True(a.GetComponent<Animator>().GetBool("Chatting"));
-		Assert.Equal(2, a.GetComponent<Animator>().GetInteger("RandomIdle"));
+		Assert.True(a.GetComponentInChildren<Animator>().GetBool("Chatting"));
+		Assert.Equal(2, a.GetComponentInChildren<Animator>().GetInteger("RandomIdle"));
 		Assert.Equal(so.objects[1].spawner.position, b.transform.position);
 		Assert.Equal(2, so.lvl);
 
 		gm.enemiesAlerted = true;
 		FootEnemy c = so.spawnEnemies()[1].GetComponent<FootEnemy>();
 		Assert.True(c.canDetectEnemy);
-		Assert.False(so.spawnEnemies()[0].GetComponent<Animator>().GetBool("Chatting"));
+		Assert.False(so.spawnEnemies()[0].GetComponentInChildren<Animator>().GetBool("Chatting"));
 	}
 
 	[Fact]
@@ -205,13 +205,13 @@ public class SpawnTests
 		FootEnemy[] enemies = Object.FindObjectsOfType<FootEnemy>();
 		Assert.Equal(2, enemies.Length);
 		Assert.All(enemies, e => Assert.False(e.canDetectEnemy));
-		Assert.Equal(-11, enemies[0].GetComponent<SpriteRenderer>().sortingOrder);
+		Assert.Equal(-11, enemies[0].GetComponentInChildren<SpriteRenderer>().sortingOrder);
 		World.Run(0.25f);
 		Assert.InRange(door.sombraFrontal.color.a, 0.3f, 0.7f);
 		World.Run(0.35f);
 		Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Close"));
 		Assert.Equal(1f, door.sombraFrontal.color.a);
-		Assert.Equal(0, enemies[0].GetComponent<SpriteRenderer>().sortingOrder);
+		Assert.Equal(0, enemies[0].GetComponentInChildren<SpriteRenderer>().sortingOrder);
 		Assert.False(enemies[0].canDetectEnemy);
 		Assert.True(enemies[1].canDetectEnemy);
 	}
