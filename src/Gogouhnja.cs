@@ -57,21 +57,40 @@ public class Gogouhnja : BasicEntity {
             currentState = StartAdvance;
     }//SelectMove
 
-    void StartAdvanceMelee() { }
+    void StartAdvanceMelee() { startState(6, AdvanceMelee); }
 
-    void AdvanceMelee() { }
+    void AdvanceMelee() { Advance(); endState(); }
 
-    void StartJumpMelee() { }
+    void StartJumpMelee() { startState(7, JumpMelee); }
 
-    void JumpMelee() { }
+    void JumpMelee() { Jump(); }
 
-    void StartMelee() { }
+    void StartMelee() { startState(4, Melee); }
 
-    void Melee() { }
+    void Melee() { rigid.velocity = new Vector2(0, rigid.velocity.y); endState(); }
 
-    void StartBackstep() { }
+    void StartBackstep() { startState(5, Backstep); }
 
-    void Backstep() { }
+    void Backstep() { rigid.velocity = new Vector2(backoff * flipMultiplier, rigid.velocity.y); endState(); }
+
+    /// <summary>
+    /// Starts a state as StartAdvance does: its animation, the state, facing the player.
+    /// </summary>
+    void startState(int animState, State next)
+    {
+        anim.SetInteger("State", animState);
+        currentState = next;
+        FlipToPlayer();
+    }
+
+    /// <summary>
+    /// Back to SelectMove once the state's animation has played.
+    /// </summary>
+    void endState()
+    {
+        if (anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.9f)
+            currentState = SelectMove;
+    }
 
     void StartAdvance()
     {
@@ -94,13 +113,13 @@ public class Gogouhnja : BasicEntity {
         }
     }//Advance
 
-    void StartAdvanceShooting() { }
+    void StartAdvanceShooting() { startState(9, AdvanceShooting); }
 
-    void AdvanceShooting() { }
+    void AdvanceShooting() { Advance(); endState(); }
 
-    void StartShoot() { }
+    void StartShoot() { startState(8, Shoot); }
 
-    void Shoot() { }
+    void Shoot() { Melee(); }
 
     void StartJumping()
     {
