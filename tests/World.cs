@@ -15,6 +15,9 @@ public static class World
 		Host.Reset();
 		Scenes.Register();
 		Host.Build(() => { Scenes.MainCamera(); Scenes.Persistent(); });
+		// as a level's CameraManager does
+		GameManager.gManager.shake = GameManager.gManager.camara.GetComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake>();
+		GameManager.gManager.fx = GameManager.gManager.camara.GetComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DTransitionsFX>();
 	}
 
 	/// A new run, then the given scene of the example.
