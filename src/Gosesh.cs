@@ -107,7 +107,7 @@ public class Gosesh : BasicEntity
         // Rises at velocity while drifting sideways at 1 unit/s, and is destroyed once 4 or more
         // units off the nearest player in y.
         rigid.velocity = new Vector2(1 * -flipMultiplier, velocity);
-        if(EnemFunc.GetNearestPlayerDistance(transform.position).y >= 4)
+        if(Mathf.Abs(EnemFunc.GetNearestPlayerDistance(transform.position).y) >= 4)
             Destroy(gameObject);
     }//flyAway
 

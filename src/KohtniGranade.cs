@@ -29,11 +29,10 @@ public class KohtniGranade : MonoBehaviour {
 
 
 	void Update(){
-		// countTime gets this frame's delta, not a running total, so it only passes floatTime when
-		// a single frame is that long.
-		countTime = Time.deltaTime;
+		// After floating up for floatTime, the grenade heads for the nearest player.
+		countTime += Time.deltaTime;
 		if (countTime > floatTime) {
-			
+			rigid.velocity = ((Vector2)EnemFunc.GetNearestPlayer (transform.position).position - (Vector2)transform.position).normalized * followVelocity;
 		}
 	}
 }
