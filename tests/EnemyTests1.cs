@@ -6,17 +6,6 @@ public class EnemyTests1
 {
 	static GameManager gm { get { return GameManager.gManager; } }
 
-	static GameObject Debris(string name)
-	{
-		GameObject go = Host.Prefab(new GameObject(name));
-		DisposableObject d = go.AddComponent<DisposableObject>();
-		d.rigid = go.AddComponent<Rigidbody2D>();
-		d.box = go.AddComponent<BoxCollider2D>();
-		d.spriteRenderer = go.AddComponent<SpriteRenderer>();
-		d.dissapearTime = 5f;
-		return go;
-	}
-
 	[Fact]
 	public void AFlyerLocksOnHoversAboveWithinTheScreenShootsAndCoolsDown()
 	{
@@ -28,8 +17,8 @@ public class EnemyTests1
 			f.shooter = f.gameObject;
 			f.proyectil = new[] { new EnemProj { id = Scenes.EnemyBullet, velocity = 5f, angle = -90f } };
 			f.syveren = Scenes.FootEnemyPrefab();
-			f.helmet = Debris("Helmet");
-			f.jetpack = Debris("Jetpack");
+			f.helmet = Foes.Debris("Helmet");
+			f.jetpack = Foes.Debris("Jetpack");
 			f.detectionRange = 8f;
 			f.verticalDistance = 3f;
 			f.timeWait = 0.5f;

@@ -10,13 +10,6 @@ public class FlowTests
 {
 	static int Scene { get { return SceneManager.GetActiveScene().buildIndex; } }
 
-	static Text Shown(string name)
-	{
-		foreach (Text t in Object.FindObjectsOfType<Text>())
-			if (t.name == name) return t;
-		return null;
-	}
-
 	[Fact]
 	public void LoadingFadesInLoadsTheNextSceneAfterTheFadeAndResetsThePlayers()
 	{
@@ -32,7 +25,7 @@ public class FlowTests
 		SceneManager.Load(Scenes.Loading);
 		World.Step();
 
-		Text text = Shown("LoadingText");
+		Text text = World.Shown("LoadingText");
 		List<FootEnemy> display = new List<FootEnemy>(Object.FindObjectsOfType<FootEnemy>());
 		Assert.Equal(3, display.Count);
 		Assert.All(display, f => Assert.False(f.enabled));

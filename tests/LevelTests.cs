@@ -117,20 +117,6 @@ public class LevelTests
 
 	// ---- chunks ----
 
-	static CameraManager Stage()
-	{
-		World.Start();
-		CameraManager cm = null;
-		Host.Build(() =>
-		{
-			World.Ground(0f, 200f);
-			cm = gm.camara.gameObject.AddComponent<CameraManager>();
-			cm.ignoreUpdate = true;
-		});
-		gm.cameraManager = cm;
-		return cm;
-	}
-
 	static T Chunk<T>(int groups, float x, System.Action<GameObject> setup = null) where T : Chunk
 	{
 		GameObject go = null;
@@ -170,7 +156,7 @@ public class LevelTests
 	[Fact]
 	public void AChunkScalesItsGroupsBeginsOnceAndBlocksTheCamera()
 	{
-		CameraManager cm = Stage();
+		CameraManager cm = Foes.Stage(30f);
 		Chunk chunk = Chunk<Chunk>(2, 0f);
 		Assert.Equal(2, chunk.spawnGroup.Count);
 		Assert.Equal(4, chunk.spawnPoints.Count);
@@ -195,7 +181,7 @@ public class LevelTests
 	[Fact]
 	public void ABattleLocksTheCameraRunsItsWavesWithinTheLimitThenSignals()
 	{
-		CameraManager cm = Stage();
+		CameraManager cm = Foes.Stage(30f);
 		gm.enemiesLimit = 3;
 		GameObject influence = null;
 		BattleChunk battle = Chunk<BattleChunk>(1, 20f, go =>
@@ -244,7 +230,7 @@ public class LevelTests
 	[Fact]
 	public void ABlockFightEndsWhenItsBlockersAreGone()
 	{
-		CameraManager cm = Stage();
+		CameraManager cm = Foes.Stage(30f);
 		BlockChunk block = Chunk<BlockChunk>(1, 0f);
 		SceneObject blockers = Scenes.Group("Blockers", Scenes.Enemies(), 1, 1);
 		Host.Build(() =>
@@ -278,7 +264,7 @@ public class LevelTests
 	[Fact]
 	public void AScrollChunkCarriesTheCameraAlongItsRail()
 	{
-		Stage();
+		Foes.Stage(30f);
 		ScrollChunk scroll = null;
 		Host.Build(() =>
 		{

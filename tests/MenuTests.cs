@@ -6,13 +6,6 @@ using Xunit;
 
 public class MenuTests
 {
-	static Text Shown(string name)
-	{
-		foreach (Text t in Object.FindObjectsOfType<Text>())
-			if (t.name == name) return t;
-		return null;
-	}
-
 	static AudioClip LastSound()
 	{
 		AudioSource last = null;
@@ -27,7 +20,7 @@ public class MenuTests
 		World.Start(Scenes.Intro);
 		World.Press(KeyCode.DownArrow);
 		World.Press(KeyCode.DownArrow);
-		Assert.Equal(1f, Shown("Arcade").color.a);
+		Assert.Equal(1f, World.Shown("Arcade").color.a);
 		World.Press(KeyCode.Return);
 		World.Press(KeyCode.Return);
 		Assert.Equal(Scenes.Intro, SceneManager.GetActiveScene().buildIndex);
@@ -44,12 +37,12 @@ public class MenuTests
 	{
 		World.Start(Scenes.Intro);
 		World.Press(KeyCode.UpArrow);
-		Assert.Equal(1f, Shown("Exit").color.a);
-		Assert.Equal(0.4f, Shown("NewGame").color.a);
+		Assert.Equal(1f, World.Shown("Exit").color.a);
+		Assert.Equal(0.4f, World.Shown("NewGame").color.a);
 		World.Run(0.5f);
-		Assert.Equal(0.4f, Shown("Exit").color.a);
+		Assert.Equal(0.4f, World.Shown("Exit").color.a);
 		World.Press(KeyCode.DownArrow);
-		Assert.Equal(1f, Shown("NewGame").color.a);
+		Assert.Equal(1f, World.Shown("NewGame").color.a);
 	}
 
 	[Fact]

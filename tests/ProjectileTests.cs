@@ -95,12 +95,7 @@ public class ProjectileTests
 			shield = s.AddComponent<Shield>();
 			shield.life = 3;
 			enemy.shield = shield;
-			GameObject debris = Host.Prefab(new GameObject("Debris"));
-			DisposableObject d = debris.AddComponent<DisposableObject>();
-			d.rigid = debris.AddComponent<Rigidbody2D>();
-			d.box = debris.AddComponent<BoxCollider2D>();
-			d.spriteRenderer = debris.AddComponent<SpriteRenderer>();
-			d.rotationFrames = 12;
+			GameObject debris = Foes.Debris("Debris");
 			enemy.prefabs = new[] { Scenes.FootEnemyPrefab(), debris, debris };
 			enemy.spawnPoints = new[] { go.transform, go.transform, go.transform };
 		});

@@ -7,20 +7,6 @@ public class SpawnTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }
 
-	static CameraManager Stage()
-	{
-		World.Start();
-		CameraManager cm = null;
-		Host.Build(() =>
-		{
-			World.Ground(0f, 200f);
-			cm = gm.camara.gameObject.AddComponent<CameraManager>();
-			cm.ignoreUpdate = true;
-		});
-		gm.cameraManager = cm;
-		return cm;
-	}
-
 	static SceneObject Group(params int[] kinds)
 	{
 		SceneObject so = null;
@@ -31,8 +17,7 @@ public class SpawnTests
 	[Fact]
 	public void AGroupSpawnsItsEnemiesWithFacingOrderActionAndAlert()
 	{
-		Stage();
-		gm.numberResetAlert = 0;
+		Foes.Stage(30f);
 		SceneObject so = Group(0, 0);
 		so.objects[0].changeLayerOrder = true;
 		so.objects[0].layer = 7;
@@ -61,7 +46,7 @@ public class SpawnTests
 	[Fact]
 	public void SequentialGroupsSpawnOneEnemyPerWaitAndSpawnPointsTrackThem()
 	{
-		CameraManager cm = Stage();
+		CameraManager cm = Foes.Stage(30f);
 		SceneObject so = Group(0, 1, 0);
 		so.Begin();
 		Assert.True(so.isUpdating());
@@ -144,7 +129,7 @@ public class SpawnTests
 	[Fact]
 	public void AVineReleasesItsEnemiesWhenAPlayerComesNearThenGoes()
 	{
-		CameraManager cm = Stage();
+		CameraManager cm = Foes.Stage(30f);
 		Vine vine = null;
 		Host.Build(() =>
 		{
@@ -180,7 +165,7 @@ public class SpawnTests
 	[Fact]
 	public void ADoorOnCameraOpensSpawnsBehindItsShadowThenHandsTheEnemiesOver()
 	{
-		Stage();
+		Foes.Stage(30f);
 		GoFunka_door door = null;
 		SceneObject so = Group(0, 0);
 		so.objects[0].ignorePlayer = true;

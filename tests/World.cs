@@ -57,4 +57,12 @@ public static class World
 	}
 
 	public static PlayerData Saved(int id = 0) { return GameManager.gManager.savedPlayers[id]; }
+
+	/// The shown text of that name.
+	public static UnityEngine.UI.Text Shown(string name)
+	{
+		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+			if (t.name == name) return t;
+		return null;
+	}
 }
