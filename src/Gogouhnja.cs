@@ -119,7 +119,7 @@ public class Gogouhnja : BasicEntity {
 
     void StartShoot() { startState(8, Shoot); }
 
-    void Shoot() { Melee(); }
+    void Shoot() { rigid.velocity = new Vector2(0, rigid.velocity.y); endState(); }
 
     void StartJumping()
     {
