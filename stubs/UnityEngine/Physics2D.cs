@@ -225,7 +225,7 @@ namespace UnityEngine
 				Move(rb, all, rb.velocity.x * dt, true);
 				Move(rb, all, rb.velocity.y * dt, false);
 			}
-			Contacts(Colliders());
+			Contacts(all);
 		}
 
 		static void Move(Rigidbody2D rb, List<Collider2D> all, float d, bool horizontal)
