@@ -42,7 +42,7 @@ public class Gatlah : BasicEntity
 
     void Update()
     {
-        if (GameManager.gManager.paused)
+        if (GameManager.gManager.paused || dead)
             return;
         if (!visible)
             return;
@@ -108,6 +108,15 @@ public class Gatlah : BasicEntity
     {
         base.Flip();
         transform.localScale = new Vector3(transform.localScale.x * -1, transform.localScale.y, transform.localScale.z);
+    }
+
+    /// <summary>
+    /// Stops aiming and firing and plays the death, whose clip events leave the soldier and remove it.
+    /// </summary>
+    public override void Die()
+    {
+        base.Die();
+        anim.SetTrigger("Die");
     }
 
     public void instantiateSyveren()

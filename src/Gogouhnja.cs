@@ -111,6 +111,9 @@ public class Gogouhnja : BasicEntity {
         {
             rigid.velocity = new Vector2(0, rigid.velocity.y);
         }
+        // As a state of its own, it hands back to SelectMove once the player is within attackRange.
+        if (currentState == new State(Advance) && EnemFunc.DetectPlayer(transform.position, attackRange))
+            currentState = SelectMove;
     }//Advance
 
     void StartAdvanceShooting() { startState(9, AdvanceShooting); }

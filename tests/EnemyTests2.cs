@@ -144,6 +144,28 @@ public class EnemyTests2
 	}
 
 	[Fact]
+	public void AGatlahShotDeadStopsFiringAndItsDeathLeavesTheSoldier()
+	{
+		Foes.Stage(-3f);
+		Gatlah gun = Foes.Make<Gatlah>(2f, g =>
+		{
+			Scenes.Set(g, "shooter", g.gameObject);
+			Scenes.Set(g, "syveren", Scenes.FootEnemyPrefab());
+			Scenes.Set(g, "waitTime", 0.5f);
+			g.GetComponent<Rigidbody2D>().isKinematic = true;
+		}, 4f);
+		World.Run(0.2f);
+		gun.Damage(10);
+		World.Run(4f);
+		Assert.True(Foes.State(gun, "Die"));
+		gun.SendMessage("instantiateSyveren");
+		gun.SendMessage("destroyItself");
+		World.Step();
+		Assert.True(gun == null);
+		Assert.Contains(Object.FindObjectsOfType<FootEnemy>(), f => f.dead);
+	}
+
+	[Fact]
 	public void AGoSmekyahLandsWaitsWalksTurnsAndAttacksThroughItsEvents()
 	{
 		Foes.Stage(-6f);
@@ -230,6 +252,10 @@ public class EnemyTests2
 		relay.SendMessage("Stop");
 		World.Step();
 		Assert.Equal(0f, g.rigid.velocity.x);
+		relay.SendMessage("Advance");
+		for (int i = 0; i < 300 && Foes.Now(g) == "Advance"; i++) World.Step();
+		Assert.NotEqual("Advance", Foes.Now(g));
+		Assert.True(g.transform.position.x - -10f <= 5f, "hands back once the player is within attackRange");
 
 		g.playState(1);
 		World.Step();
