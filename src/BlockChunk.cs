@@ -70,7 +70,8 @@ public class BlockChunk : Chunk
         if (beginSpawn || endSpawn)
             return;
 
-        if (blockingObjects == null)
+        // The blocking objects spawn once.
+        if (blockingObjects.Count > 0)
             return;
 
         //calcular la aparicion de un gokhanbln (probabilidad)

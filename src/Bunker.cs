@@ -49,7 +49,9 @@ public class Bunker : MonoBehaviour
         if (weaponRand == 0)
         {
             partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.BASETURRET), part.GetFirstPointByType(BunkerPartType.BASETURRET), Quaternion.identity);
-            partFab.transform.SetParent(part.transform);
+            // Under its point, like the turrets, so the base's death reaches it.
+            BunkerPart.BunkerPoint[] basePoints = part.GetPointsByType(BunkerPartType.BASETURRET);
+            partFab.transform.SetParent(basePoints[basePoints.Length - 1].point);
         }
 
         //generacion de numero aleatorio de plataformas de la torre
@@ -84,7 +86,7 @@ public class Bunker : MonoBehaviour
             {
                 GameObject partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.SIDE), points[i].point.position, Quaternion.identity);
                 BunkerPart part = partFab.GetComponent<BunkerPart>();
-                partFab.transform.SetParent(b.transform);
+                partFab.transform.SetParent(points[i].point);
                 part.OrderLayers(points[i].pointLayer);
                 addPart(part);
             }

@@ -55,13 +55,6 @@ public class BunkerPart : BasicEntity
         enabled = false;
 	}
 
-    public override void Damage(int damage)
-    {
-        base.Damage(damage);
-        if (life <= 0)
-            Die();
-    }
-
     public override void Die()
     {
         base.Die();

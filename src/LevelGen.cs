@@ -123,24 +123,6 @@ public class LevelGen : MonoBehaviour
         transform.SetParent(normalPathContainer.transform);
         chunks = new List<ChunkRef>();
 
-        if (pool.zones[zone].hasUpperZone)
-        {
-            chunksUp = new List<ChunkRef>();
-            upperPathContainer = new GameObject();
-            upperPathContainer.name = "Upper Path";
-        }
-        else
-            chunksUp = null;
-
-        if (pool.zones[zone].hasLowerZone)
-        {
-            chunksDown = new List<ChunkRef>();
-            lowerPathContainer = new GameObject();
-            lowerPathContainer.name = "Lower Path";
-        }
-        else
-            chunksDown = null;
-
         if (Application.isPlaying)
             multiplicador = GameManager.gManager.multiplicador;
 
@@ -322,6 +304,25 @@ public class LevelGen : MonoBehaviour
                 chunks[i].gameObject.transform.position = chunks[i - 1].fin.position + offset;
             }
         }
+
+        // The side paths are made for the zone they are built for, the last one the main path reached.
+        if (pool.zones[zone].hasUpperZone)
+        {
+            chunksUp = new List<ChunkRef>();
+            upperPathContainer = new GameObject();
+            upperPathContainer.name = "Upper Path";
+        }
+        else
+            chunksUp = null;
+
+        if (pool.zones[zone].hasLowerZone)
+        {
+            chunksDown = new List<ChunkRef>();
+            lowerPathContainer = new GameObject();
+            lowerPathContainer.name = "Lower Path";
+        }
+        else
+            chunksDown = null;
 
         if (pool.zones[zone].hasUpperZone)
         {

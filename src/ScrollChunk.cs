@@ -82,12 +82,9 @@ public class ScrollChunk : Chunk {
 		}
 	}
 
-    /// <summary>
-    /// This hides Chunk.Start, so the spawn-group setup and difficulty scaling never run for scroll
-    /// chunks.
-    /// </summary>
-    void Start()
+    public override void Start()
     {
+        base.Start();
         joinParts();
         velOffset = 1;
 

@@ -204,8 +204,9 @@ public class SpawnPoint : MonoBehaviour
 				spawningImmediate ();
 			}
 		} else {
-			// When nothing matches, begin stays true and end false, so isFinish stays false and
-			// Update returns early each frame because actualSpawn is null.
+			// When nothing matches, the point ends with nothing spawned.
+			begin = false;
+			end = true;
 			Debug.Log ("No SceneObject(lvl: "+lvl+"): "+getName(this.transform.parent, this.gameObject.name));
 		}
 	}

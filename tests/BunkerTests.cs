@@ -71,7 +71,7 @@ public class BunkerTests
 		Assert.Equal(new Vector3(0f, -2f, 0f), bunker.bunkerParts[1].transform.position);
 		Assert.Equal(new Vector3(0f, 0f, 0f), bunker.bunkerParts[3].transform.position);
 		Assert.Equal(new Vector3(0f, 2f, 0f), bunker.bunkerParts[5].transform.position);
-		Assert.Same(bunker.bunkerParts[1].transform, bunker.bunkerParts[2].transform.parent);
+		Assert.Same(bunker.bunkerParts[1].points[1].point, bunker.bunkerParts[2].transform.parent);
 		Assert.Equal(3, bunker.bunkerParts[2].renderers[0].sortingOrder);
 		Assert.Equal(1, Object.FindObjectsOfType<BunkerPart>().Length - bunker.bunkerParts.Length);
 	}
@@ -83,11 +83,18 @@ public class BunkerTests
 		BunkerPart floor = bunker.bunkerParts[3], side = bunker.bunkerParts[4], turret = bunker.bunkerParts[7];
 		Assert.Same(floor.points[2].point, turret.transform.parent);
 		World.Step();
+		floor.score = 100;
+		floor.SendMessage("setDamageId", 0);
 		floor.SendMessage("Damage", 2);
 		Assert.True(floor.dead);
 		Assert.True(turret.dead);
-		Assert.False(side.dead);
+		Assert.True(side.dead);
 		Assert.False(bunker.bunkerParts[1].dead);
+		floor.SendMessage("Damage", 2);
+		Assert.Equal(100, World.Saved().score);
+		BunkerPart baseTurret = System.Array.Find(Object.FindObjectsOfType<BunkerPart>(), p => p.name == "BaseTurret(Clone)");
+		bunker.bunkerParts[0].SendMessage("Damage", 2);
+		Assert.True(baseTurret.dead);
 		Assert.True(floor.explosions.emission.enabled);
 		World.Run(1.2f);
 		Assert.True(floor == null);

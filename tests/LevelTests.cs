@@ -78,7 +78,6 @@ public class LevelTests
 		connecting.GetComponent<Chunk>().hasConnectionUp = true;
 		LevelPool.Zone first = pool.zones[0];
 		first.chuncks = new[] { first.chuncks[0], first.chuncks[1] };
-		first.hasUpperZone = true;
 		first.canChangeZone = true;
 		first.changeZoneMin = first.changeZoneMax = 3;
 		first.zoneChangers = new[] { new LevelPool.ZoneChanger { chunk = Scenes.ChunkPrefab("Gate", 10f, 0), chunkRequired = 1, newZone = 1 } };
@@ -241,8 +240,9 @@ public class LevelTests
 		block.spawnBlockingObject = blockers;
 		block.CanSpawnCaptain = false;
 
-		((Chunk)block).BeginCol();
-		World.Step();
+		// the camera's edge box calls BeginCol every frame while it touches the chunk
+		System.Action frames = () => { for (int i = 0; i < 15; i++) { ((Chunk)block).BeginCol(); World.Step(); } };
+		frames();
 		Gosniguh[] walls = Object.FindObjectsOfType<Gosniguh>();
 		Assert.Equal(2, walls.Length);
 		Assert.False(block.endSpawn);
@@ -251,12 +251,14 @@ public class LevelTests
 		World.Run(2f);
 		Assert.False(block.endSpawn);
 		Assert.True(gm.enemiesAlerted);
+		Assert.True(cm.enemies.Count > 0, "waves come while a blocker stands");
+		foreach (GameObject e in cm.enemies) if (e != null) Object.Destroy(e);
 		Object.Destroy(walls[0].gameObject);
-		World.Run(0.5f);
-		Assert.False(block.endSpawn);
 		Object.Destroy(walls[1].gameObject);
-		World.Run(0.5f);
+		int spawned = cm.enemies.Count;
+		frames();
 		Assert.True(block.endSpawn);
+		Assert.Equal(spawned, cm.enemies.Count);
 		Assert.False(block.influence.gameObject.activeSelf);
 		Assert.False(cm.encloseEnemies);
 	}
@@ -285,10 +287,15 @@ public class LevelTests
 				scroll.spawnList.Add(new ScrollChunk.SpawnList());
 			}
 			scroll.ScrollObject = new GameObject("Carried");
+			scroll.multiplier = 16;
+			GameObject spawns = new GameObject("Spawns");
+			spawns.transform.SetParent(go.transform, false);
+			new GameObject("FromDatabase").AddComponent<SpawnPoint>().transform.SetParent(spawns.transform, false);
 		});
 		GameObject target = new GameObject("Target");
 		gm.camara.AddCameraTarget(target.transform);
 		World.Run(0.1f);
+		Assert.Equal(4 + 4 * 16 / 32, Levels(scroll));
 		scroll.Begin();
 		World.Run(1f);
 		Assert.InRange(gm.camara.transform.position.x, 8f, 12f);

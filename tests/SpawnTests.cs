@@ -89,9 +89,10 @@ public class SpawnTests
 		World.Run(0.2f);
 		Assert.False(point.areEnemiesAlive());
 
+		// no group of level 0: the point ends with nothing
 		point.lvl = 0;
 		point.Begin(false, 0);
-		Assert.False(point.isFinish());
+		Assert.True(point.isFinish());
 		World.Run(0.2f);
 		Assert.Equal(0, point.enemyCount);
 	}
