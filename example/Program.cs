@@ -81,6 +81,10 @@ public static class Program
 				sb.AppendLine("  player " + (p.PlayerId + 1) + ": life " + d.life + ", weapon " + p.currentWeapon + ", ammo " + p.ammo + ", special " + d.special
 					+ ", bounty " + d.tempCredits + ", at " + p.transform.position);
 			}
+		int shots = 0;
+		if (BulletManager.bManager != null)
+			foreach (BulletManager.BulletInstances b in BulletManager.bManager.bullets) shots += b.instances.FindAll(g => g.activeSelf).Count;
+		if (shots > 0) sb.AppendLine("  shots flying: " + shots);
 		int enemies = 0;
 		foreach (BasicEntity e in UnityEngine.Object.FindObjectsOfType<BasicEntity>())
 			if (!e.dead && e.life > 0) enemies++;

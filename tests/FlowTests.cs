@@ -159,12 +159,12 @@ public class FlowTests
 	[Fact]
 	public void PreviewFiresTheSelectedWeaponsShotAndNoneForANegativeEntry()
 	{
+		// the animated preview's clip fires it as the cursor moves
 		World.Start(Scenes.ShopScene);
-		Preview preview = Object.FindObjectOfType<Preview>();
-		preview.instantiateBullet();
+		World.Run(0.5f);
 		Assert.Empty(BulletManager.bManager.bullets[Scenes.PlayerBullet].instances.FindAll(b => b.activeSelf));
 		World.Press(KeyCode.DownArrow);
-		preview.instantiateBullet();
+		World.Run(0.5f);
 		Assert.Single(BulletManager.bManager.bullets[Scenes.PlayerBullet].instances.FindAll(b => b.activeSelf));
 	}
 

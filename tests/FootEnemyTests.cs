@@ -102,6 +102,49 @@ public class FootEnemyTests
 	}
 
 	[Fact]
+	public void ItsClipsFireItsPistolAndGranadeAndEndItsClimb()
+	{
+		Foes.Stage(-6f);
+		FootEnemy foot = Soldier(0f);
+		World.Step();
+		foot.SendMessage("StartPistolAttack");
+		World.Run(1f);
+		Assert.Equal(1, Foes.Shots(Scenes.EnemyBullet));
+		Assert.Equal("Strafe", Foes.Now(foot));
+		foot.SendMessage("StartGranadeAttack");
+		World.Run(0.6f);
+		Assert.Equal(1, Foes.Shots(Scenes.EnemyGranade));
+
+		World.Run(1f);
+		Host.Build(() =>
+		{
+			GameObject ceiling = World.Ground(foot.transform.position.x, 4f);
+			ceiling.transform.position = new Vector3(foot.transform.position.x, 2.1f, 0f);
+		});
+		foot.SendMessage("StartClimb");
+		World.Step();
+		Assert.True(Foes.State(foot, "Alien_Climb"));
+		World.Run(1.2f);
+		Assert.NotEqual("Climbing", Foes.Now(foot));
+	}
+
+	[Fact]
+	public void ASoldierWalkingAChunksFloorNeitherClimbsNorJumps()
+	{
+		Foes.Stage(30f);
+		Host.Build(() => Object.Instantiate(Scenes.ChunkPrefab("Plain", 20f, 0), new Vector3(-10f, 0f, 0f), Quaternion.identity));
+		FootEnemy foot = Soldier(0f);
+		World.Saved().position = new Vector3(30f, 3f, 0f);
+		World.Step();
+		foot.SendMessage("StartMoving");
+		for (int i = 0; i < 60; i++)
+		{
+			World.Step();
+			Assert.Equal("Moving", Foes.Now(foot));
+		}
+	}
+
+	[Fact]
 	public void ItChasesAPickupOnCameraAndTakesIt()
 	{
 		Foes.Stage(30f);

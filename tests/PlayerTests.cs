@@ -216,8 +216,33 @@ public class PlayerTests
 		body.SendMessage("setMoveTrue");
 		World.Press(KeyCode.RightArrow, 0.3f);
 		Assert.True(player.transform.position.x > at.x + 1f);
-		body.SendMessage("endCombo");
+		// the swing's clip ends the combo: the player walks again
 		World.Press(KeyCode.X);
-		Assert.True(player.anim.GetCurrentAnimatorStateInfo(0).IsName("Shoot"));
+		World.Run(0.6f);
+		at = player.transform.position;
+		World.Press(KeyCode.RightArrow, 0.3f);
+		Assert.True(player.transform.position.x > at.x + 1f);
+	}
+
+	[Fact]
+	public void AShotRightAfterAJumpFiresAndQuickShotsAndGranadesGoOnWhenAPoolRunsDry()
+	{
+		BasicPlayer player = Player();
+		PlayerData d = World.Saved();
+		d.weapon1 = 2;
+		d.ammo1 = 30;
+		d.special = 10;
+		World.Hold(KeyCode.Space, true);
+		World.Step();
+		World.Hold(KeyCode.Space, false);
+		World.Press(KeyCode.X);
+		Assert.Equal(29, d.ammo1);
+		World.Run(2f);
+
+		// more grenades than the pool holds: the throw that finds none is logged and play goes on
+		for (int i = 0; i < 8; i++) World.Press(KeyCode.G);
+		Assert.Equal(2, d.special);
+		for (int i = 0; i < 10; i++) { World.Press(KeyCode.X); World.Run(0.2f); }
+		Assert.Equal(19, d.ammo1);
 	}
 }

@@ -71,7 +71,8 @@ public class ProjectileTests
 		// a hit jitters the bullet by up to 0.12
 		Assert.InRange(missile.transform.position.x, 2.85f, 3.15f);
 		Assert.InRange(missile.transform.position.y, -2.15f, -1.85f);
-		Assert.True(missile.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hit"));
+		// its Hit clip put it back in the pool
+		Assert.False(missile.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -213,7 +214,7 @@ public class ProjectileTests
 		Assert.True(far > 1.5f);
 		World.Run(1.5f);
 		Assert.True(Vector2.Distance(b.transform.position, thrower.position) < 1f);
-		Assert.True(b.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hit"));
+		Assert.False(b.gameObject.activeSelf);
 	}
 
 	[Fact]

@@ -13,6 +13,8 @@ public static class World
 	public static void Start()
 	{
 		Host.Reset();
+		// one sequence a test, so that each run plays the same
+		UnityEngine.Random.seed = 1;
 		Scenes.Register();
 		Host.Build(() => { Scenes.MainCamera(); Scenes.Persistent(); });
 		// as a level's CameraManager does

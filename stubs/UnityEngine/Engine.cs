@@ -28,6 +28,7 @@ namespace UnityEngine
 		public static void Log(object message) { output.WriteLine(message); }
 		public static void LogWarning(object message) { output.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { output.WriteLine("Error: " + message); }
+		public static void LogException(Exception e) { output.WriteLine(e); }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
 	}

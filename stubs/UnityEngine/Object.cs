@@ -344,8 +344,9 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				throw;
+				// As Unity does: the script's exception is logged and the frame goes on.
+				Debug.LogException(e.InnerException);
+				return true;
 			}
 			catch (ArgumentException)
 			{
