@@ -33,9 +33,11 @@ public static class Program
 		{
 			string[] words = line.Trim().ToLowerInvariant().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) continue;
-			float seconds = words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 0f;
+			float seconds = 0f;
+			bool timed = words.Length < 2 || float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
 			Console.WriteLine("> " + line.Trim());
 			if (words[0] == "quit") break;
+			if (!timed) { Console.WriteLine("seconds are a number, such as 1.5"); continue; }
 			if (words[0] == "wait") Run(seconds);
 			else if (keys.ContainsKey(words[0])) Press(keys[words[0]], seconds);
 			else { Console.WriteLine("commands: " + string.Join(", ", keys.Keys) + ", wait S, quit"); continue; }
