@@ -21,9 +21,13 @@ public static class Program
 		{ "box", KeyCode.B }, { "weapon1", KeyCode.Alpha1 }, { "weapon2", KeyCode.Alpha2 }, { "spawn", KeyCode.P },
 	};
 
+	/// Two gamepads, plugged in and not yet assigned to any player.
+	static Joystick[] pads;
+
 	public static int Main(string[] args)
 	{
 		Host.Reset();
+		pads = new[] { ReInput.controllers.AddJoystick(false), ReInput.controllers.AddJoystick(false) };
 		Scenes.Register();
 		SceneManager.Load(Scenes.Intro);
 		Clips.Step();
@@ -37,10 +41,16 @@ public static class Program
 			bool timed = words.Length < 2 || float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
 			Console.WriteLine("> " + line.Trim());
 			if (words[0] == "quit") break;
+			if (words[0] == "pad")
+			{
+				if (!PadPress(words)) Console.WriteLine("pad 1 or 2, then an element (" + string.Join(", ", InputSettings.joystickElements).Replace(" ", "").ToLowerInvariant() + "; -leftstickx for the axis' negative side), then seconds if held");
+				else Print();
+				continue;
+			}
 			if (!timed) { Console.WriteLine("seconds are a number, such as 1.5"); continue; }
 			if (words[0] == "wait") Run(seconds);
 			else if (keys.ContainsKey(words[0])) Press(keys[words[0]], seconds);
-			else { Console.WriteLine("commands: " + string.Join(", ", keys.Keys) + ", wait S, quit"); continue; }
+			else { Console.WriteLine("commands: " + string.Join(", ", keys.Keys) + ", pad N ELEMENT, wait S, quit"); continue; }
 			Print();
 		}
 		if (Application.isQuitting) Console.WriteLine("The game quit.");
@@ -62,6 +72,24 @@ public static class Program
 		ReInput.controllers.Keyboard.SetKey(key, false);
 		Input.SetKey(key, false);
 		Run(0.2f);
+	}
+
+	/// "pad N ELEMENT [S]": presses a gamepad's button, or moves its axis (a leading "-" for the
+	/// negative side), for the given seconds (a tap when none), then lets it go.
+	static bool PadPress(string[] words)
+	{
+		int n;
+		float seconds = 0f;
+		if (words.Length < 3 || !int.TryParse(words[1], out n) || n < 1 || n > pads.Length
+			|| (words.Length > 3 && !float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)))
+			return false;
+		int element = Array.FindIndex(InputSettings.joystickElements, e => e.Replace(" ", "").ToLowerInvariant() == words[2].TrimStart('-'));
+		if (element < 0) return false;
+		pads[n - 1].SetAxis(element, words[2].StartsWith("-") ? -1f : 1f);
+		Run(seconds);
+		pads[n - 1].SetAxis(element, 0f);
+		Run(0.2f);
+		return true;
 	}
 
 	static void Print()

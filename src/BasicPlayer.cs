@@ -300,8 +300,11 @@ public class BasicPlayer : MonoBehaviour {
 		d.life = d.maxLife;
 		d.dead = false;
 		canMove = true;
-		if (respawn != null)
+		if (respawn != null) {
+			// The marker follows the player to where it was moved while out.
+			respawn.setPosition (transform.position);
 			transform.position = respawn.init.transform.position;
+		}
 		gameObject.SetActive (true);
 		anim.SetTrigger ("Respawn");
 		if (GameManager.gManager.camara.GetCameraTarget (transform) == null)

@@ -145,6 +145,17 @@ public class FootEnemyTests
 	}
 
 	[Fact]
+	public void AKilledSoldierLeavesCreditsOrAWeaponBox()
+	{
+		Foes.Stage(30f);
+		FootEnemy foot = Soldier(0f);
+		World.Step();
+		foot.Damage(10);
+		World.Step();
+		Assert.True(Object.FindObjectOfType<Credits>() != null || Object.FindObjectOfType<PickupableWeapon>() != null);
+	}
+
+	[Fact]
 	public void ItChasesAPickupOnCameraAndTakesIt()
 	{
 		Foes.Stage(30f);

@@ -107,11 +107,15 @@ public class SpawnTests
 		var p = SceneObjectDatabase.PlaceCategory.Plain;
 		Assert.Null(db.getSceneObject(SceneObjectDatabase.TypeCategory.Air, b, p, 10, 3));
 		Assert.Null(db.getSceneObject(t, b, p, 1, 3));
-		Assert.Null(db.getSceneObject(t, b, p, 10, 1));
-		Assert.Equal(2, db.getSceneObject(t, b, p, 10, 2).lvl);
-		HashSet<int> levels = new HashSet<int>();
-		for (int i = 0; i < 50; i++) levels.Add(db.getSceneObject(t, b, p, 10, 3).lvl);
-		Assert.Equal(new HashSet<int> { 2, 3 }, levels);
+		Assert.Null(db.getSceneObject(t, b, p, 10, 0));
+		HashSet<int> levels = new HashSet<int>(), low = new HashSet<int>();
+		for (int i = 0; i < 50; i++)
+		{
+			levels.Add(db.getSceneObject(t, b, p, 10, 3).lvl);
+			low.Add(db.getSceneObject(t, b, p, 10, 2).lvl);
+		}
+		Assert.Equal(new HashSet<int> { 1, 2, 3 }, levels);
+		Assert.Equal(new HashSet<int> { 1, 2 }, low);
 
 		EnemiesDatabase enemies = Scenes.Enemies();
 		enemies.enemyTypes[0].enemies[0].rangeMultiplier = new Vector2(5, 10);

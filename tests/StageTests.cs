@@ -48,6 +48,8 @@ public class StageTests
 		ReInput.players.GetPlayer(1).controllers.AddController(pad, true);
 		Assert.False(cm.UI2Player.activeSelf);
 		Assert.True(cm.text2Player.activeSelf);
+		World.Press(KeyCode.RightArrow, 1f);
+		Transform first = GameObject.Find("Player1").transform;
 
 		pad.SetButton(6, true);
 		World.Step();
@@ -56,8 +58,11 @@ public class StageTests
 		Assert.Equal(2, GameManager.gManager.savedPlayers.Length);
 		Assert.True(cm.UI2Player.activeSelf);
 		Assert.False(cm.text2Player.activeSelf);
+		Assert.NotNull(World.Shown("Life1"));
 		BasicPlayer second = GameObject.Find("Player2").GetComponent<BasicPlayer>();
 		Assert.True(second.gameObject.activeSelf);
+		// he comes in beside player 1, where the camera is
+		Assert.InRange(second.transform.position.x - first.position.x, -1f, 1f);
 		Assert.Equal(10, World.Saved(1).life);
 		Assert.NotNull(GameManager.gManager.camara.GetCameraTarget(second.transform));
 
@@ -75,7 +80,25 @@ public class StageTests
 		Assert.Single(GameManager.gManager.savedPlayers);
 		Assert.False(second.gameObject.activeSelf);
 		Assert.False(cm.UI2Player.activeSelf);
+		Assert.Null(World.Shown("Life1"));
 		Assert.Null(GameManager.gManager.camara.GetCameraTarget(second.transform));
+	}
+
+	[Fact]
+	public void TheLevelHoldsThePlayerAtItsEndsAndHasAGroupForEverySpawnPointLevel()
+	{
+		CameraManager cm = Level();
+		Transform player = GameObject.Find("Player1").transform;
+		World.Press(KeyCode.LeftArrow, 1.5f);
+		Assert.InRange(player.position.x, -2.5f, -1.5f);
+		Assert.Equal(0.8f, player.position.y, 1);
+		LevelGen gen = GameManager.gManager.levelGenerator;
+		Transform final = gen.chunks[gen.chunks.Count - 1].gameObject.transform;
+		Assert.NotNull(final.Find("Wall"));
+
+		for (int lvl = 1; lvl <= 8; lvl++)
+			Assert.NotNull(GameManager.gManager.sceneObjectsDatabase.getSceneObject(SceneObjectDatabase.TypeCategory.Ground,
+				SceneObjectDatabase.BiomeCategory.Forest, SceneObjectDatabase.PlaceCategory.Plain, 10, lvl));
 	}
 
 	[Fact]
