@@ -71,6 +71,10 @@ namespace UnityEngine
 		/// Ends every object, kept ones too, and sets time back to zero: a new run of the player.
 		public static void Reset()
 		{
+			// the run ends as Unity's quit does: its scripts hear OnApplicationQuit first
+			foreach (GameObject go in GameObject.all.ToArray())
+				foreach (Component c in go.components.ToArray())
+					if (c is MonoBehaviour && !c.destroyed) Messages.Call(c, "OnApplicationQuit");
 			foreach (GameObject go in GameObject.all.ToArray())
 				if (go.transform.parent == null) Object.DestroyImmediate(go);
 			destroyQueue.Clear(); timedDestroys.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear();
