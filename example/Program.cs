@@ -43,7 +43,7 @@ public static class Program
 			if (words[0] == "quit") break;
 			if (words[0] == "pad")
 			{
-				if (!PadPress(words)) Console.WriteLine("pad 1 or 2, then an element (" + string.Join(", ", InputSettings.joystickElements).Replace(" ", "").ToLowerInvariant() + "; -leftstickx for the axis' negative side), then seconds if held");
+				if (!PadPress(words)) Console.WriteLine("pad 1 or 2, then an element (" + string.Join(", ", Array.ConvertAll(InputSettings.joystickElements, PadName)) + "; -leftstickx for the axis' negative side), then seconds if held");
 				else Print();
 				continue;
 			}
@@ -83,7 +83,7 @@ public static class Program
 		if (words.Length < 3 || !int.TryParse(words[1], out n) || n < 1 || n > pads.Length
 			|| (words.Length > 3 && !float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)))
 			return false;
-		int element = Array.FindIndex(InputSettings.joystickElements, e => e.Replace(" ", "").ToLowerInvariant() == words[2].TrimStart('-'));
+		int element = Array.FindIndex(InputSettings.joystickElements, e => PadName(e) == words[2].TrimStart('-'));
 		if (element < 0) return false;
 		pads[n - 1].SetAxis(element, words[2].StartsWith("-") ? -1f : 1f);
 		Run(seconds);
@@ -91,6 +91,9 @@ public static class Program
 		Run(0.2f);
 		return true;
 	}
+
+	/// A gamepad element's name as typed: "Left Stick X" is leftstickx.
+	static string PadName(string element) { return element.Replace(" ", "").ToLowerInvariant(); }
 
 	static void Print()
 	{
