@@ -151,8 +151,7 @@ public class BattleChunk : Chunk
             return;
         if (finish)
         {
-            // demora is never reset, so only the first wave change waits one second; later ones
-            // begin as soon as the previous wave is cleared.
+            // Each wave change waits one second after the previous wave is cleared.
             demora += Time.deltaTime;
             if (demora < 1)
                 return;
@@ -183,6 +182,7 @@ public class BattleChunk : Chunk
                     sp.Begin(indexSyveren == i, chunkID);
                 }
                 sequenceInd++;
+                demora = 0;
             }
         }
     }

@@ -144,6 +144,7 @@ public class BlockChunk : Chunk
                     sp.Begin(indexSyveren == i, chunkID);
                 }
                 sequenceInd++;
+                demora = 0;
             }
         }
     }

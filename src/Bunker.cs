@@ -41,7 +41,7 @@ public class Bunker : MonoBehaviour
         //Generar el bunker base
         GameObject partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.TOWERBASE), transform.position, Quaternion.identity);
         BunkerPart part = partFab.GetComponent<BunkerPart>();
-        BunkerPart lastpart = null;
+        BunkerPart lastpart = part;
         addPart(part);
         //generar torreta en el piso de la parte inferior
         int weaponID = Mathf.RoundToInt(100/weaponSpawnRate);

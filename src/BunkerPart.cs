@@ -65,7 +65,7 @@ public class BunkerPart : BasicEntity
         }
         if (anim != null && hasDieAnimation)
             anim.SetTrigger("Die");
-        else
+        else if (explosions != null)
         {
             // Parts without a death animation show the death through the particle emission
             // instead.

@@ -118,9 +118,9 @@ public class LevelGen : MonoBehaviour
 
         normalPathContainer = new GameObject();
         normalPathContainer.name = "Normal Path";
-        // Parents this generator under the new container, so destroying the old container on a
-        // later rebuild also takes the generator with it.
-        transform.SetParent(normalPathContainer.transform);
+        // The container sits under this generator, so a later rebuild destroys the old path and
+        // keeps the generator.
+        normalPathContainer.transform.SetParent(transform);
         chunks = new List<ChunkRef>();
 
         if (Application.isPlaying)
@@ -176,9 +176,9 @@ public class LevelGen : MonoBehaviour
                         ranVar = getRange(0, pool.zones[zone].chuncks.Length);
                     }
 
-                    // Rerolls when the same chunk index comes up twice in a row. A zone with a
-                    // single chunk can loop here forever.
-                    if (ranVar == timeSpeciales)
+                    // Rerolls when the same chunk index comes up twice in a row, unless the zone
+                    // has a single chunk.
+                    if (ranVar == timeSpeciales && pool.zones[zone].chuncks.Length > 1)
                         continue;
 
                     timeSpeciales = ranVar;
@@ -201,7 +201,7 @@ public class LevelGen : MonoBehaviour
                     ranVar = getRange(0, pool.zones[zone].chuncks.Length);
                 }
 
-                if (ranVar == timeSpeciales)
+                if (ranVar == timeSpeciales && pool.zones[zone].chuncks.Length > 1)
                     continue;
 
                 timeSpeciales = ranVar;

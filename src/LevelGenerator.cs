@@ -4,7 +4,8 @@ public class LevelGenerator {
 
 	public int seed;
 
-	public LevelGenerator(){
+	public LevelGenerator(int seed){
+		this.seed = seed;
 		Random.seed = seed;
 	}
 

@@ -82,7 +82,7 @@ public class SceneObjectDatabase : ScriptableObject
 				if((soi.typeCategory & t) != 0 && (soi.biomeCategory & b) != 0 && (soi.placeCategory & a) != 0 && soi.sceneObject.width <= w && soi.sceneObject.lvl <= lvl * 1.3f)
 				{
                     // wLvl counts matches with lvl at least 0.7 times the request; after the
-                    // ascending sort these are not necessarily the first wLvl entries.
+                    // ascending sort these are the last wLvl entries.
                     if (soi.sceneObject.lvl >= lvl * 0.7f)
                         wLvl++;
 					objs.Add(soi.sceneObject);
@@ -101,9 +101,9 @@ public class SceneObjectDatabase : ScriptableObject
 		});
 
         // With lvl 10, levels 7 to 13 count toward wLvl. With more than 4 such matches it picks
-        // among the first wLvl; otherwise among the five lowest.
+        // among those wLvl; otherwise among the five lowest.
         if(wLvl > 4 )
-            return objs[GameManager.gManager.getRange(0, wLvl)];
+            return objs[GameManager.gManager.getRange(objs.Count - wLvl, objs.Count)];
 
         return objs[GameManager.gManager.getRange (0, Mathf.Min(5, objs.Count))];
 	}

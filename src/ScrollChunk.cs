@@ -209,7 +209,8 @@ public class ScrollChunk : Chunk {
 
         ProCamera2D cam = GameManager.gManager.camara;
         Rect c = cam.screenRect;
-        if (willRepeat(indFRail) && !c.Contains(cameraRail[indFRail].transform.position))
+        // As in calcRep, a repeat needs two points behind the camera.
+        if (((advance && indRail > 1) || (!advance && indRail < cameraRail.Count-2)) && willRepeat(indFRail) && !c.Contains(cameraRail[indFRail].transform.position))
         {
             doRepeat(indFRail, indFRail2);
         }
@@ -278,9 +279,7 @@ public class ScrollChunk : Chunk {
         if (scrollType[i] == ScrollType.Battles)
         {
             bool alive = false;
-            // Alive enemies are checked at the current rail index, not at index i like the rest of
-            // this method.
-            foreach (SpawnPoint sp in spawnList[indRail].spawnPoints)
+            foreach (SpawnPoint sp in spawnList[i].spawnPoints)
             {
                 alive = alive || sp.areEnemiesAlive();
             }

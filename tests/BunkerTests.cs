@@ -28,7 +28,7 @@ public class BunkerTests
 		return go;
 	}
 
-	static Bunker Tower()
+	static Bunker Tower(int size = 4)
 	{
 		World.Start();
 		Bunker bunker = null;
@@ -47,7 +47,7 @@ public class BunkerTests
 			bunker = new GameObject("Bunker").AddComponent<Bunker>();
 			bunker.transform.position = new Vector3(0f, -4f, 0f);
 			bunker.database = db;
-			bunker.towerSize = 4;
+			bunker.towerSize = size;
 			bunker.sideSpawnRate = 100;
 			bunker.weaponSpawnRate = 100;
 		});
@@ -74,6 +74,11 @@ public class BunkerTests
 		Assert.Same(bunker.bunkerParts[1].points[1].point, bunker.bunkerParts[2].transform.parent);
 		Assert.Equal(3, bunker.bunkerParts[2].renderers[0].sortingOrder);
 		Assert.Equal(1, Object.FindObjectsOfType<BunkerPart>().Length - bunker.bunkerParts.Length);
+
+		// a tower of two: the top sits on the base
+		bunker = Tower(2);
+		Assert.Equal(new List<string> { "Base(Clone)", "Top(Clone)", "Turret(Clone)" }, Names(bunker));
+		Assert.Equal(new Vector3(0f, -2f, 0f), bunker.bunkerParts[1].transform.position);
 	}
 
 	[Fact]

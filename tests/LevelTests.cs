@@ -47,9 +47,17 @@ public class LevelTests
 			Assert.NotEqual(gen.chunks[i - 1].gameObject.name, i < 15 ? gen.chunks[i].gameObject.name : "");
 		}
 		Assert.Equal(2, gm.camara.GetComponentsInChildren<Background>().Length);
-		Assert.Same(gen.normalPathContainer.transform, gen.transform.parent);
+		Assert.Same(gen.transform, gen.normalPathContainer.transform.parent);
 		Assert.Same(gen, gm.levelGenerator);
 		string first = Names(gen.chunks);
+
+		// a rebuild replaces the path and keeps the generator
+		GameObject oldPath = gen.normalPathContainer;
+		gen.generarChunks();
+		Assert.True(oldPath == null);
+		Assert.True(gen != null);
+		Assert.Equal(16, gen.chunks.Count);
+		Assert.All(gen.chunks, c => Assert.True(c.gameObject != null));
 
 		World.Start();
 		Assert.Equal(first, Names(Generate(Scenes.Pool(), 99).chunks));
@@ -67,6 +75,14 @@ public class LevelTests
 		World.Start();
 		gen = Generate(Scenes.Pool(), 5, g => g.bossAtBegining = true);
 		Assert.Equal("Final(Clone)", Names(gen.chunks));
+
+		// a zone of one chunk lays it again and again
+		World.Start();
+		LevelPool single = Scenes.Pool();
+		single.zones[0].chuncks = new[] { single.zones[0].chuncks[0] };
+		gen = Generate(single, 5);
+		Assert.Equal(16, gen.chunks.Count);
+		Assert.Equal(15, gen.chunks.FindAll(c => c.gameObject.name == "Plain(Clone)").Count);
 	}
 
 	[Fact]
@@ -212,12 +228,15 @@ public class LevelTests
 		World.Run(1f);
 		Assert.Equal(firstWave, cm.enemies.Count);
 		foreach (GameObject e in cm.enemies) if (e != null) Object.Destroy(e);
-		World.Run(0.2f);
+		// each wave waits a second after the last one is cleared
+		World.Run(0.5f);
+		Assert.Equal(firstWave, cm.enemies.Count);
+		World.Run(0.7f);
 		Assert.True(cm.enemies.Count > firstWave);
 		Assert.False(battle.endSpawn);
 		Assert.Equal(20f, gm.camara.transform.position.x, 1);
 		foreach (GameObject e in cm.enemies) if (e != null) Object.Destroy(e);
-		World.Run(0.2f);
+		World.Run(1.2f);
 		Assert.True(battle.endSpawn);
 		Assert.True(battle.signal.enabled);
 		Assert.False(influence.activeSelf);
@@ -263,8 +282,8 @@ public class LevelTests
 		Assert.False(cm.encloseEnemies);
 	}
 
-	[Fact]
-	public void AScrollChunkCarriesTheCameraAlongItsRail()
+	/// A scroll chunk whose rail has a point every gap metres, one for each type given.
+	static ScrollChunk Scroll(float gap, System.Action<ScrollChunk> setup, params ScrollChunk.ScrollType[] types)
 	{
 		Foes.Stage(30f);
 		ScrollChunk scroll = null;
@@ -276,24 +295,36 @@ public class LevelTests
 			scroll.influence.transform.position = new Vector3(0f, 0f, 0f);
 			scroll.influence.receiverObject = go;
 			scroll.influence.message = "Begin";
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < types.Length; i++)
 			{
 				Transform p = new GameObject("Rail" + i).transform;
-				p.position = new Vector3(10f * (i + 1), 0f, 0f);
+				p.position = new Vector3(gap * (i + 1), 0f, 0f);
 				scroll.cameraRail.Add(p);
-				scroll.scrollType.Add(ScrollChunk.ScrollType.NoRepeats);
-				scroll.value.Add(0f);
+				scroll.scrollType.Add(types[i]);
+				scroll.value.Add(1f);
 				scroll.velocity.Add(10f);
 				scroll.spawnList.Add(new ScrollChunk.SpawnList());
 			}
-			scroll.ScrollObject = new GameObject("Carried");
-			scroll.multiplier = 16;
-			GameObject spawns = new GameObject("Spawns");
-			spawns.transform.SetParent(go.transform, false);
-			new GameObject("FromDatabase").AddComponent<SpawnPoint>().transform.SetParent(spawns.transform, false);
+			scroll.container = new GameObject("Container");
+			setup(scroll);
 		});
 		GameObject target = new GameObject("Target");
 		gm.camara.AddCameraTarget(target.transform);
+		return scroll;
+	}
+
+	[Fact]
+	public void AScrollChunkCarriesTheCameraAlongItsRail()
+	{
+		var none = ScrollChunk.ScrollType.NoRepeats;
+		ScrollChunk scroll = Scroll(10f, s =>
+		{
+			s.ScrollObject = new GameObject("Carried");
+			s.multiplier = 16;
+			GameObject spawns = new GameObject("Spawns");
+			spawns.transform.SetParent(s.transform, false);
+			new GameObject("FromDatabase").AddComponent<SpawnPoint>().transform.SetParent(spawns.transform, false);
+		}, none, none, none);
 		World.Run(0.1f);
 		Assert.Equal(4 + 4 * 16 / 32, Levels(scroll));
 		scroll.Begin();
@@ -303,5 +334,31 @@ public class LevelTests
 		World.Run(2.5f);
 		Assert.True(scroll.endSpawn);
 		Assert.True(scroll.influence == null);
+
+		// a battle point replays its stretch while its own enemies stand
+		SpawnPoint point = null;
+		scroll = Scroll(20f, s =>
+		{
+			point = new GameObject("Point").AddComponent<SpawnPoint>();
+			point.transform.position = new Vector3(40f, 1f, 0f);
+			point.typeCategory = SceneObjectDatabase.TypeCategory.Ground;
+			point.biomeCategory = SceneObjectDatabase.BiomeCategory.Forest;
+			point.placeCategory = SceneObjectDatabase.PlaceCategory.Plain;
+			point.width = 10;
+			point.lvl = 3;
+			s.spawnList[1].spawnPoints.Add(point);
+		}, none, ScrollChunk.ScrollType.Battles, none, none);
+		World.Run(5.5f);
+		Assert.True(point.areEnemiesAlive());
+		Assert.Equal(20f, scroll.container.transform.position.x);
+
+		// turning back and forth just past the first point, which repeats
+		scroll = Scroll(20f, s => { }, ScrollChunk.ScrollType.Infinite, none, none);
+		World.Run(3f);
+		scroll.setVel(-1f);
+		scroll.setVel(1f);
+		World.Run(5f);
+		Assert.True(scroll.endSpawn);
+		Assert.Equal(0f, scroll.container.transform.position.x);
 	}
 }

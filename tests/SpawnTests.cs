@@ -117,6 +117,13 @@ public class SpawnTests
 		Assert.Equal(new HashSet<int> { 1, 2, 3 }, levels);
 		Assert.Equal(new HashSet<int> { 1, 2 }, low);
 
+		// more than four groups near the level: the pick is among them, not among the lowest
+		SceneObject five = null;
+		Host.Build(() => five = Host.Prefab(Scenes.Group("Five", Scenes.Enemies(), 0, 0, 0, 0, 0).gameObject).GetComponent<SceneObject>());
+		for (int i = 0; i < 5; i++)
+			db.categories[0].sceneObjects.Add(new SceneObjectDatabase.SceneObjectInfo { sceneObject = five, typeCategory = t, biomeCategory = b, placeCategory = p });
+		for (int i = 0; i < 20; i++) Assert.Equal(5, db.getSceneObject(t, b, p, 10, 5).lvl);
+
 		EnemiesDatabase enemies = Scenes.Enemies();
 		enemies.enemyTypes[0].enemies[0].rangeMultiplier = new Vector2(5, 10);
 		Assert.Null(enemies.getEnemy(0, 4));
