@@ -11,7 +11,7 @@ public class Attack : MonoBehaviour {
 	public int hitCount;
 	int count;
 	Collider2D[] otherPrev;
-	Collider2D[] othercol = new Collider2D[1];
+	Collider2D[] othercol = new Collider2D[0];
 	public int playerID = -1;
 
 	public bool DestroyBullets;
@@ -61,8 +61,7 @@ public class Attack : MonoBehaviour {
 			Physics2D.IgnoreCollision(box,other,true);
 			count++;
 			otherPrev = othercol;
-			// The array grows by one per hit. Its first slot starts empty, so IgnoreCollision is
-			// later called with a null in it.
+			// The array starts empty and grows by one per hit.
 			othercol = new Collider2D[count];
 			for(int i = 0; i < otherPrev.Length; i++)
 			{
@@ -83,6 +82,6 @@ public class Attack : MonoBehaviour {
 			Physics2D.IgnoreCollision(box,othercol[i],false);
 		}
 		otherPrev = new Collider2D[1];
-		othercol = new Collider2D[1];
+		othercol = new Collider2D[0];
 	}
 }

@@ -115,7 +115,7 @@ public class Boomerang : Bullet {
 			
 		}
 		//Hit when close enough to the target or when the time limit is over.
-		if((!hit && deltaTime > advanceTime && destroyNearTarget && Vector2.Distance(transform.position, target.position) < 0.3f) || (deltaTime > limitTime && !followEnemy))
+		if((!hit && deltaTime > advanceTime && destroyNearTarget && Vector2.Distance(transform.position, target.position) < 0.3f) || (!hit && deltaTime > limitTime && !followEnemy))
 		{
 			BulletHit();
 		}

@@ -48,6 +48,7 @@ public class Colorizer : MonoBehaviour
     protected virtual void Damage(int damage)
     {
         colorize = true;
+        timer = 0;
         spriteRenderer.material.SetFloat("_HueShift", _hueShift);
         spriteRenderer.material.SetFloat("_Sat", _saturation);
         spriteRenderer.material.SetFloat("_Val", _value);

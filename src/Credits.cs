@@ -15,7 +15,8 @@ public class Credits : MonoBehaviour
     {
         BasicPlayer player = col.GetComponent<BasicPlayer>();
 
-        if (player == null)
+        // A pickup already taken this step pays nothing more.
+        if (player == null || !enabled)
             return;
 
         player.addCredits(value);
@@ -23,6 +24,7 @@ public class Credits : MonoBehaviour
         if (effectId > -1)
             EffectManager.eManager.ActivateEffect(effectId, player.transform.position);
 
+        enabled = false;
         Destroy(parent);
     }
 

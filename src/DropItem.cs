@@ -53,7 +53,7 @@ public class DropItem : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (enemy.dead)
+        if (enemy != null && enemy.dead)
         {
             float range = Random.Range(0, totalProb);
             Instantiate(getDrop(range), transform.position, Quaternion.identity);

@@ -69,11 +69,11 @@ public class FallingBullet : Bullet {
 	}
 
 	/// <summary>
-	/// Only despawns once deltaTime is over 2, so the first exit from view always starts the wait
-	/// instead of destroying the bullet.
+	/// Only despawns when it leaves the view on the way back, so the first exit from view always
+	/// starts the wait instead of destroying the bullet.
 	/// </summary>
 	void OnBecameInvisible(){
-		if (deltaTime > 2)
+		if (!goUp && !waiting)
 			DestroyProj ();
 		if (goUp) {
 			goUp=false;

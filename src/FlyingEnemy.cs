@@ -177,8 +177,9 @@ public class FlyingEnemy : BasicEntity
 
         Rect gizmo;
         gizmo = new Rect();
-        // Screen rect shrunk by half the sprite size so targets keep the sprite inside the view.
-        gizmo.size = (GameManager.gManager.camara.screenRect.size) - (Vector2)sprite.sprite.bounds.size/2;
+        // Screen rect shrunk by half the sprite size on each side so targets keep the sprite inside
+        // the view.
+        gizmo.size = (GameManager.gManager.camara.screenRect.size) - (Vector2)sprite.sprite.bounds.size;
         gizmo.center = (GameManager.gManager.camara.screenRect.center);
 
         return new Vector2(Mathf.Clamp(x, gizmo.xMin, gizmo.xMax), Mathf.Clamp(y, gizmo.yMin, gizmo.yMax));

@@ -140,8 +140,8 @@ public class FollowGroundBullet : MonoBehaviour {
 					}
 				}
 				// More than 100 degrees of turning since it grabbed the surface ends the
-				// projectile. Raw euler z can wrap from 0 to 360, which also trips this.
-				if(Mathf.Abs(base.transform.eulerAngles.z-initialAngle)>100){
+				// projectile, measured the short way round.
+				if(Mathf.Abs(Mathf.DeltaAngle(initialAngle, base.transform.eulerAngles.z))>100){
 					forceCollition();
 				}
 			}

@@ -843,11 +843,11 @@ public class FootEnemy : BasicEntity
     {
         Vector2 v = Vector2.zero;
         float x = 0;
-        // time1 is the flight time 2·v·sinθ/g. For v 10, angle 45 and g 9.81, that gives about
-        // 1.44 seconds.
-        float time1 = (projectiles[selectedProj].velocity * Mathf.Sin(projectiles[selectedProj].angle * Mathf.Deg2Rad)) / (Physics2D.gravity.magnitude / 2);
         if (projectiles.Length > 0)
         {
+            // time1 is the flight time 2·v·sinθ/g. For v 10, angle 45 and g 9.81, that gives about
+            // 1.44 seconds.
+            float time1 = (projectiles[selectedProj].velocity * Mathf.Sin(projectiles[selectedProj].angle * Mathf.Deg2Rad)) / (Physics2D.gravity.magnitude / 2);
             // The landing point is projected toward negative x from the shooter. The y value stays
             // at the shooter height.
             x = -(2 * projectiles[selectedProj].velocity * Mathf.Cos(projectiles[selectedProj].angle * Mathf.Deg2Rad) * time1) + shooter.transform.position.x;
@@ -1034,11 +1034,10 @@ public class FootEnemy : BasicEntity
 
     public void forceDie(int damageType)
     {
-        // Die runs before damageType is set, so the death animation uses the previous damage type.
-        // The new value only affects the later Update branch.
+        // The damage type is set first, so the death animation follows it.
+        this.damageType = damageType;
         Die();
         life = 0;
-        this.damageType = damageType;
     }
 
     public void DestroyItself()

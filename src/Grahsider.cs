@@ -223,8 +223,10 @@ public class Grahsider : BasicEntity {
 
     public void endTurn() {
         // Only acts while the animator is in the named state, so a stray event does nothing.
-        if (anim.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("EndTurn"))
+        if (anim.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("EndTurn")) {
+            deltaTime = 0;
             currentAction = Walk;
+        }
     }
 
     public void verifyFlip() {

@@ -161,9 +161,9 @@ public class Laser : MonoBehaviour
 		//controlar dinamica de laser si es slow
 		if (slowMovement) {
 			contStop+=Time.deltaTime;
-			// The slow end grows by slowVelocity per second while the beam hits nothing and is
-			// still shorter than distance.
-			if (Vector3.Distance (slowEnd.transform.localPosition, Vector3.zero) <= distance && hitId==-1) {
+			// The slow end grows by slowVelocity per second while it is held, the beam hits nothing
+			// and it is still shorter than distance.
+			if (slowEnd.transform.parent != null && Vector3.Distance (slowEnd.transform.localPosition, Vector3.zero) <= distance && hitId==-1) {
 				float x = slowVelocity * Mathf.Cos (this.transform.eulerAngles.z * Mathf.PI / 180);
 				float y = slowVelocity * Mathf.Sin (this.transform.eulerAngles.z * Mathf.PI / 180);
 				slowEnd.transform.localPosition = Vector2.right * (slowEnd.transform.localPosition.magnitude + slowVelocity * Time.deltaTime);
@@ -205,14 +205,13 @@ public class Laser : MonoBehaviour
                     currentFrameY = 0;
             }
             
-            // frameQuantity limits how many frames play before going back to the first; resetting
-            // to 0 rather than 1 gives one extra frame per loop after the first.
+            // frameQuantity limits how many frames play before going back to the first.
             frameQuantityC++;
             if (frameQuantityC > frameQuantity)
             {
                 currentFrameX = 0;
                 currentFrameY = 0;
-                frameQuantityC = 0;
+                frameQuantityC = 1;
             }
             line.material.SetTextureOffset("_MainTex", new Vector2(offsetX * currentFrameX, offsetY * currentFrameY)+offset);
             timer = 0;
@@ -338,6 +337,12 @@ public class Laser : MonoBehaviour
                     setFiring = false;
                     setHitting = true;
                 }
+				// The beam passes through what it hits, so it keeps its whole length.
+				if (!slowMovement) {
+					line.SetPosition (1, transform.position + transform.right * distance);
+					if (laserLimit != null)
+						laserLimit.transform.position = transform.position + transform.right * distance;
+				}
 				if(damage)
 				{
 					
@@ -414,7 +419,7 @@ public class Laser : MonoBehaviour
         // animation and deal damage at once.
         timer = animTime;
         hitCont = rHitsPerSecond;
-		if (slowMovement) {
+		if (slowMovement && slowEnd != null) {
 			slowEnd.transform.localPosition = new Vector3 (0, 0, 0);
 		}
 		audioS.Stop();

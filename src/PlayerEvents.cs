@@ -47,7 +47,7 @@ public class PlayerEvents : MonoBehaviour {
 
 		// Only near-horizontal throws, within 10 degrees, pick their arc from grounded state;
 		// other angles keep the direction Boomerang.Begin chose.
-		if(Mathf.Abs(shooter.localEulerAngles.z) < 10)
+		if(Mathf.Abs(Mathf.DeltaAngle(0, shooter.localEulerAngles.z)) < 10)
 		{
 			if(player.isGrounded())
 			{

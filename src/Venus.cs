@@ -191,9 +191,9 @@ public class Venus : BasicEntity
 
         //lanzamiento del enemigo en direccion al jugador
         if (flipped)
-            rigid.velocity = new Vector2(-jumpVelocity.x, jumpVelocity.y);
-        else
             rigid.velocity = new Vector2(jumpVelocity.x, jumpVelocity.y);
+        else
+            rigid.velocity = new Vector2(-jumpVelocity.x, jumpVelocity.y);
     }
 
     private void fall()

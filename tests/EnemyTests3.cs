@@ -404,6 +404,9 @@ public class EnemyTests3
 		Assert.True(attacked);
 		Assert.Contains("walk", seen);
 		Assert.Contains("fall", seen);
+		// a jump heads for the player, here on the left
+		v.SendMessage("jump");
+		Assert.True(v.rigid.velocity.x < 0f);
 		v.Damage(10);
 		Assert.Equal("wait", Foes.Now(v, "currentAction"));
 		v.SendMessage("destroySelf");

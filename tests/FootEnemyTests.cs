@@ -189,9 +189,10 @@ public class FootEnemyTests
 		World.Run(0.2f);
 		foot.Frighten();
 		Assert.Equal("startEngaging", Foes.Now(foot));
-		other.forceDie((int)Damages.BURN);
+		other.forceDie((int)Damages.DIRECT);
 		Assert.True(other.dead);
 		Assert.Equal(0, other.life);
+		Assert.Equal((int)Damages.DIRECT, other.GetComponentInChildren<Animator>().GetInteger("Weapon"));
 		World.Run(4f);
 		Assert.True(other == null);
 

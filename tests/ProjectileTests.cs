@@ -215,6 +215,15 @@ public class ProjectileTests
 		World.Run(1.5f);
 		Assert.True(Vector2.Distance(b.transform.position, thrower.position) < 1f);
 		Assert.False(b.gameObject.activeSelf);
+
+		// past its time limit it hits once, and the hit goes back to the pool
+		proto.limitTime = 0.5f;
+		proto.destroyNearTarget = false;
+		Manager(prefab);
+		b = EnemFunc.FireProjectile(0, Vector3.zero, false, 8f, 0f).GetComponent<Boomerang>();
+		b.setReturnTarget(new GameObject("Thrower").transform);
+		World.Run(1.2f);
+		Assert.False(b.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -233,6 +242,9 @@ public class ProjectileTests
 		World.Run(0.7f);
 		Assert.True(go.GetComponent<Rigidbody2D>().velocity.y < -4f);
 		Assert.Equal(270f, go.transform.eulerAngles.z, 1);
+		// leaving the view on the way down returns it to the pool
+		World.Run(3f);
+		Assert.False(go.activeSelf);
 	}
 
 	[Fact]
@@ -270,6 +282,20 @@ public class ProjectileTests
 		World.Run(2f);
 		Assert.Equal(new[] { 2 }, player.damages.ToArray());
 		Assert.True(crawler.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hit"));
+
+		// over a ledge's edge it turns down a quarter and goes on below
+		Manager(prefab);
+		Host.Build(() =>
+		{
+			GameObject ledge = World.Ground(2.5f, 7f);
+			ledge.transform.position = new Vector3(2.5f, -1f, 0f);
+			ledge.GetComponent<BoxCollider2D>().size = new Vector2(7f, 2f);
+			World.Ground(-10f, 20f).transform.position = new Vector3(-10f, -2.5f, 0f);
+			player = Target.Make("Player", new Vector3(-5f, -1.5f, 0f));
+		});
+		EnemFunc.FireFollow(0, new Vector3(2f, 0.3f, 0f), true, 4f, 0f);
+		World.Run(3f);
+		Assert.Equal(new[] { 2 }, player.damages.ToArray());
 	}
 
 	[Fact]
@@ -304,6 +330,28 @@ public class ProjectileTests
 		World.Run(0.2f);
 		Assert.Equal(5.5f, line.GetPosition(1).x, 1);
 		Assert.Equal((int)Damages.BURN, far.types[0]);
+
+		// an uncutted beam passes through what it hits and keeps its whole length
+		laser.uncutted = true;
+		World.Run(0.2f);
+		Assert.Equal(10f, line.GetPosition(1).x, 1);
+
+		// a slow beam grows, then after its seconds its origin runs to its end and it goes
+		World.Start();
+		Host.Build(() =>
+		{
+			laser = new GameObject("Slow").AddComponent<Laser>();
+			laser.distance = 10f;
+			laser.laser = new Material();
+			laser.framerate = 10f;
+			laser.slowMovement = true;
+			laser.slowVelocity = 4f;
+			laser.secondsToStop = 1f;
+		});
+		World.Run(1f);
+		Assert.InRange(laser.GetComponent<LineRenderer>().GetPosition(1).x, 3.5f, 4.5f);
+		World.Run(1.5f);
+		Assert.True(laser == null);
 	}
 
 	[Fact]

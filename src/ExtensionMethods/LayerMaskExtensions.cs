@@ -8,10 +8,10 @@ public static class LayerMaskExtensions
         /// layer must be 0 to 31, a Unity layer index.
         /// </summary>
         public static bool IsInLayerMask(this LayerMask mask, int layer){
-			return ( mask.value &  (1 << layer)) > 0;
+			return ( mask.value &  (1 << layer)) != 0;
 		}
 		public static bool IsInLayerMask(this LayerMask mask, GameObject obj){
-			return ( mask.value &  (1 << obj.layer)) > 0;
+			return ( mask.value &  (1 << obj.layer)) != 0;
 		}
 	}
 }
