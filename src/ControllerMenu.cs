@@ -165,7 +165,7 @@ public class ControllerMenu : MonoBehaviour {
 	void assinging(){
 		//Blinking
 		if (deltaTime >= blinkTime) {
-			deltaTime -= blinkTime;
+			deltaTime %= blinkTime;
 		}
 		controllersID[cursor].text = "ASSIGNING" + "....".Substring (0,(int)(deltaTime / blinkTime * 4));
 		//Picks input
@@ -236,7 +236,7 @@ public class ControllerMenu : MonoBehaviour {
 	void actButtonAssign(){
 		//Blinking
 		if (deltaTime >= blinkTime) {
-			deltaTime -= blinkTime;
+			deltaTime %= blinkTime;
 		}
 		
 		actionsName [cursor].text = actionsName [cursor].text.Replace (".",string.Empty) + "....".Substring (0,(int)(deltaTime / blinkTime * 4));
@@ -746,7 +746,7 @@ public class ControllerMenu : MonoBehaviour {
 		if (MenuesContainers [1] != null) {
 			MenuesContainers [1].SetActive (true);
 		}
-		actButtonAssign ();
+		updateButtonsMenu ();
 		foreach (Text text in justShowingText) {
 			text.gameObject.SetActive(true);
 		}

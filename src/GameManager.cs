@@ -371,8 +371,11 @@ public class GameManager : MonoBehaviour {
 		if (System.IO.File.Exists (Application.persistentDataPath + "/"+name+".dat")) {
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ();
 			System.IO.FileStream file = System.IO.File.Open (Application.persistentDataPath + "/"+name+".dat", System.IO.FileMode.Open);
-			gManager.savedPlayers[id].getSavedData((PlayerSave)bf.Deserialize (file));
-			file.Close ();
+			try {
+				gManager.savedPlayers[id].getSavedData((PlayerSave)bf.Deserialize (file));
+			} finally {
+				file.Close ();
+			}
 		} 
 	}
 	#endregion

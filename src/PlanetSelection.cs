@@ -323,7 +323,7 @@ public class PlanetSelection : MonoBehaviour
                 planetArray[selectedPlanet + 2].planet.position =
                         new Vector3(Mathf.Lerp(initialPoint.position.x, backPoint.position.x, f),
                         Mathf.SmoothStep(initialPoint.position.y, backPoint.position.y, f),
-                        planetArray[selectedPlanet + 1].planet.position.z);
+                        planetArray[selectedPlanet + 2].planet.position.z);
                 // The planet two ahead grows from scale 0 to minSize while moving from
                 // initialPoint to backPoint.
                 planetArray[selectedPlanet + 2].planet.localScale = new Vector3(Mathf.Lerp(0, minSize, f), Mathf.Lerp(0, minSize, f));
@@ -387,7 +387,7 @@ public class PlanetSelection : MonoBehaviour
                 planetArray[selectedPlanet + 1].planet.position =
                         new Vector3(Mathf.Lerp(backPoint.position.x, initialPoint.position.x, deltaTime),
                         Mathf.SmoothStep(backPoint.position.y, initialPoint.position.y, deltaTime),
-                        planetArray[selectedPlanet].planet.position.z);
+                        planetArray[selectedPlanet + 1].planet.position.z);
                 planetArray[selectedPlanet + 1].planet.localScale = new Vector3(Mathf.Lerp(minSize, 0f, deltaTime), Mathf.Lerp(minSize, 0f, deltaTime));
             }
 

@@ -10,10 +10,10 @@ public class Respawn : MonoBehaviour {
 	
 	
 	public void setPosition (Vector3 nPos) {
-		// Keeps the init object's offset from this marker after the move.
+		// Moves the marker so that its init object lands on nPos, keeping their offset.
 		Vector3 prevDist = init.transform.position - transform.position;
 		
-		transform.position = nPos + prevDist;
+		transform.position = nPos - prevDist;
 		
 		
 	}

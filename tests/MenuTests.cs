@@ -101,6 +101,8 @@ public class MenuTests
 		World.Press(KeyCode.Return);
 		Assert.StartsWith("ASSIGNING", cm.controllersID[1].text);
 		Assert.True(cm.pressAnyButton.enabled);
+		// a long hitch while it waits: the next press still counts
+		Time.realtimeSinceStartup += 3f;
 		pad.SetButton(6, true);
 		World.Step();
 		pad.SetButton(6, false);
@@ -136,6 +138,8 @@ public class MenuTests
 		World.Press(KeyCode.DownArrow);
 		Assert.Equal("Player 1: Joystick 0", cm.screenControls.playerControl.text);
 		World.Press(KeyCode.Return);
+		// a long hitch while it waits: the next press still counts
+		Time.realtimeSinceStartup += 3f;
 		pad.SetButton(9, true);
 		World.Step();
 		pad.SetButton(9, false);

@@ -61,8 +61,9 @@ public class StageTests
 		Assert.NotNull(World.Shown("Life1"));
 		BasicPlayer second = GameObject.Find("Player2").GetComponent<BasicPlayer>();
 		Assert.True(second.gameObject.activeSelf);
-		// he comes in beside player 1, where the camera is
+		// he comes in where player 1 is, where the camera is
 		Assert.InRange(second.transform.position.x - first.position.x, -1f, 1f);
+		Assert.InRange(second.transform.position.y - first.position.y, -0.5f, 0.5f);
 		Assert.Equal(10, World.Saved(1).life);
 		Assert.NotNull(GameManager.gManager.camara.GetCameraTarget(second.transform));
 
