@@ -330,6 +330,14 @@ public class Laser : MonoBehaviour
 			}else{
 				hits = Physics2D.BoxCastAll(transform.position,new Vector2(0.01f,Width),transform.eulerAngles.z ,transform.right, distance, collide);
 			}
+			// The beam passes through what it hits, so it keeps its whole length either way.
+			if (slowMovement) {
+			} else {
+				line.SetPosition (1, transform.position + transform.right * distance);
+				if (laserLimit != null) {
+					laserLimit.transform.position = transform.position + transform.right * distance;
+				}
+			}
 			if (hits.Length > 0)
             {
                 if (!setHitting)
@@ -337,12 +345,6 @@ public class Laser : MonoBehaviour
                     setFiring = false;
                     setHitting = true;
                 }
-				// The beam passes through what it hits, so it keeps its whole length.
-				if (!slowMovement) {
-					line.SetPosition (1, transform.position + transform.right * distance);
-					if (laserLimit != null)
-						laserLimit.transform.position = transform.position + transform.right * distance;
-				}
 				if(damage)
 				{
 					
@@ -369,13 +371,6 @@ public class Laser : MonoBehaviour
 					setHitting = false;
 					if(!spring)
 						line.material.SetTextureScale("_MainTex", new Vector2(startScale.x, startScale.y)+offset);
-				}
-				if (slowMovement) {
-				} else {
-					line.SetPosition (1, transform.position + transform.right * distance);
-					if (laserLimit != null) {
-						laserLimit.transform.position = transform.position + transform.right * distance;
-					}
 				}
 				if(damage)
 				{
