@@ -105,8 +105,8 @@ public class Chunk : MonoBehaviour {
         for (int i = 0; i < transform.childCount; i++)
         {
             GameObject cont = transform.GetChild(i).gameObject;
-            SpawnGroup activity = new SpawnGroup();
-            activity.name = cont.name;
+            SpawnGroup group = new SpawnGroup();
+            group.name = cont.name;
             bool save = false;
             for (int j = 0; j < cont.transform.childCount; j++)
             {
@@ -114,17 +114,17 @@ public class Chunk : MonoBehaviour {
                 if (spn != null)
                 {
                     bool found = false;
-                    foreach (SpawnGroup tempActivity in spawnGroup)
+                    foreach (SpawnGroup tempGroup in spawnGroup)
                     {
                         // Only the Inspector-filled groups are searched, so a point placed under
                         // two children can end up in two new groups.
-                        foreach (SpawnPoint tempSp in tempActivity.spawnPoints) if (tempSp == spn) { found = true; break; }
+                        foreach (SpawnPoint tempSp in tempGroup.spawnPoints) if (tempSp == spn) { found = true; break; }
                         if (found) break;
                     }
                     if (!found)
                     {
                         save = true;
-                        activity.spawnPoints.Add(spn);
+                        group.spawnPoints.Add(spn);
                     }
                     else
                     {
@@ -135,7 +135,7 @@ public class Chunk : MonoBehaviour {
                     }
                 }
             }
-            if (save && save) spawnGroup.Add(activity);
+            if (save) spawnGroup.Add(group);
         }
         
         spawnPoints = new List<SpawnPoint>();
@@ -193,14 +193,14 @@ public class Chunk : MonoBehaviour {
         calcCapSyveren();
         GameManager.gManager.enemiesAlerted = false;
         
-        int imagen = -1;
+        int indexSyveren = -1;
 
         if (probCapSyveren)
         {
 
             // Picks at most one point to receive the captain. With an empty list the range is
             // 0..0, the index is 0, and the loop below runs zero times.
-            imagen = UnityEngine.Random.Range(0, spawnPoints.Count);
+            indexSyveren = UnityEngine.Random.Range(0, spawnPoints.Count);
 
         }
 
@@ -208,7 +208,7 @@ public class Chunk : MonoBehaviour {
 
 			SpawnPoint spnSpecific = spawnPoints[i];
             spnSpecific.multiplier = multiplier;
-            spnSpecific.Begin(imagen == i, chunkID);
+            spnSpecific.Begin(indexSyveren == i, chunkID);
 		}
         // Marks the chunk as done so Update never calls actAfterBegin for a plain chunk.
         beginSpawn = false;
@@ -263,41 +263,41 @@ public class Chunk : MonoBehaviour {
     /// </summary>
     public void setPointsPosition()
     {
-        List<Vector2> iniVector1 = null;
-        List<Vector2> finVector1 = null;
+        List<Vector2> iniVerts = null;
+        List<Vector2> finVerts = null;
         if (iniPoint != null)
         {
             if (this.FerrPathIni != null)
             {
-                iniVector1 = FerrPathIni.Path.GetVertsRaw();
+                iniVerts = FerrPathIni.Path.GetVertsRaw();
             }
             else
             {
                 // Without a chosen terrain this component must carry a Ferr2DT_PathTerrain, or
                 // GetComponent returns null and the next line throws.
                 Ferr2DT_PathTerrain ferr = GetComponent<Ferr2DT_PathTerrain>();
-                iniVector1 = ferr.Path.GetVertsRaw();
+                iniVerts = ferr.Path.GetVertsRaw();
             }
         }
         if (finPoint != null)
         {
             if (this.FerrPathEnd != null)
             {
-                finVector1 = FerrPathEnd.Path.GetVertsRaw();
+                finVerts = FerrPathEnd.Path.GetVertsRaw();
             }
             else
             {
                 Ferr2DT_PathTerrain ferr = GetComponent<Ferr2DT_PathTerrain>();
-                finVector1 = ferr.Path.GetVertsRaw();
+                finVerts = ferr.Path.GetVertsRaw();
             }
         }
-        if (iniVector1 != null && iniPoint != null && initialPointFerr >= 0 && initialPointFerr < iniVector1.Count)
+        if (iniVerts != null && iniPoint != null && initialPointFerr >= 0 && initialPointFerr < iniVerts.Count)
         {
-            iniPoint.position = iniVector1[initialPointFerr] + (FerrPathIni==null?(Vector2)transform.position : (Vector2)FerrPathIni.transform.position);
+            iniPoint.position = iniVerts[initialPointFerr] + (FerrPathIni==null?(Vector2)transform.position : (Vector2)FerrPathIni.transform.position);
         }
-        if (finVector1 != null && finPoint != null && finalPointFerr >= 0 && finalPointFerr < finVector1.Count)
+        if (finVerts != null && finPoint != null && finalPointFerr >= 0 && finalPointFerr < finVerts.Count)
         {
-            finPoint.position = finVector1[finalPointFerr] + (FerrPathEnd==null?(Vector2)transform.position : (Vector2)FerrPathEnd.transform.position);
+            finPoint.position = finVerts[finalPointFerr] + (FerrPathEnd==null?(Vector2)transform.position : (Vector2)FerrPathEnd.transform.position);
         }
     }
 

@@ -13,14 +13,14 @@ public class LevelGen : MonoBehaviour
     public List<ChunkRef> chunks;
     /// <summary>
     /// Null when the zone has no upper or lower path; the path loops and getChunkUpPos and
-    /// getChunkUpDown assume they were built.
+    /// getChunkDownPos assume they were built.
     /// </summary>
     private List<ChunkRef> chunksUp, chunksDown;
     /// <summary>
-    /// Chunks laid since the last zone change, the count target for the next change, and special
-    /// chunks used in this zone.
+    /// The count target for the next zone change, the chunks laid since the last one, and the
+    /// special chunks used in this zone.
     /// </summary>
-    private int changeZoneIn, tempZone, tempSpecialChunks;
+    private int changeZoneIn, chunksInZone, tempSpecialChunks;
 
     [Header("Level atributes")]
     public GameObject initialPoint;
@@ -136,7 +136,7 @@ public class LevelGen : MonoBehaviour
 
         changeZoneIn = getRange(pool.zones[zone].changeZoneMin, (pool.zones[zone].changeZoneMax + 1));
 
-        int timeSpeciales = -1;
+        int lastChunk = -1;
         // The limit counts chunks from earlier stages too, so with chunckCount at or above
         // maxLevel no regular chunks are laid, only the final one.
         while (!bossAtBegining && (chunks.Count + GameManager.gManager.chunckCount) < maxLevel)
@@ -147,7 +147,7 @@ public class LevelGen : MonoBehaviour
             bool changingZone = false;
             // A zone change waits until all forced chunks are placed and enough chunks have been
             // laid in this zone.
-            if (pool.zones[zone].canChangeZone && chunks.Count >= forcedChunks.Count && tempZone >= changeZoneIn)
+            if (pool.zones[zone].canChangeZone && chunks.Count >= forcedChunks.Count && chunksInZone >= changeZoneIn)
             {
                 ranVar = getRange(0, pool.zones[zone].zoneChangers.Length);
 
@@ -159,17 +159,17 @@ public class LevelGen : MonoBehaviour
                 {
                     tempGameObj = pool.zones[zone].zoneChangers[ranVar].chunk;
                     changingZone = true;
-                    tempZone = 0;
-                    timeSpeciales = -1;
+                    chunksInZone = 0;
+                    lastChunk = -1;
                 }
                 else
                 {
-                    tempZone++;
+                    chunksInZone++;
 
                     if (chunks.Count < forcedChunks.Count)
                     {
                         ranVar = forcedChunks[chunks.Count];
-                        timeSpeciales = -1;
+                        lastChunk = -1;
                     }
                     else
                     {
@@ -178,10 +178,10 @@ public class LevelGen : MonoBehaviour
 
                     // Rerolls when the same chunk index comes up twice in a row, unless the zone
                     // has a single chunk.
-                    if (ranVar == timeSpeciales && pool.zones[zone].chuncks.Length > 1)
+                    if (ranVar == lastChunk && pool.zones[zone].chuncks.Length > 1)
                         continue;
 
-                    timeSpeciales = ranVar;
+                    lastChunk = ranVar;
                     tempGameObj = pool.zones[zone].chuncks[ranVar];
                 }
 
@@ -189,22 +189,22 @@ public class LevelGen : MonoBehaviour
             }
             else
             {
-                tempZone++;
+                chunksInZone++;
 
                 if (chunks.Count < forcedChunks.Count)
                 {
                     ranVar = forcedChunks[chunks.Count];
-                    timeSpeciales = -1;
+                    lastChunk = -1;
                 }
                 else
                 {
                     ranVar = getRange(0, pool.zones[zone].chuncks.Length);
                 }
 
-                if (ranVar == timeSpeciales && pool.zones[zone].chuncks.Length > 1)
+                if (ranVar == lastChunk && pool.zones[zone].chuncks.Length > 1)
                     continue;
 
-                timeSpeciales = ranVar;
+                lastChunk = ranVar;
                 tempGameObj = pool.zones[zone].chuncks[ranVar];
             }
 
@@ -257,7 +257,7 @@ public class LevelGen : MonoBehaviour
                     // The zone switches only after the changer chunk is placed, so later picks,
                     // and the upper and lower paths, use the new zone.
                     zone = pool.zones[zone].zoneChangers[ranVar].newZone;
-                    tempZone = 0;
+                    chunksInZone = 0;
                     tempSpecialChunks = 0;
                     changeZoneIn = getRange(pool.zones[zone].changeZoneMin, (pool.zones[zone].changeZoneMax + 1));
                 }
@@ -592,7 +592,7 @@ public class LevelGen : MonoBehaviour
         return -1;
     }
 
-    public int getChunkUpDown(Chunk c)
+    public int getChunkDownPos(Chunk c)
     {
         for (int i = 0; i < chunksDown.Count; i++)
         {
