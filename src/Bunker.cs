@@ -39,7 +39,7 @@ public class Bunker : MonoBehaviour
     public void GenerateTower()
     {
         //Generar el bunker base
-        GameObject partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.TOWERBASE), transform.position, Quaternion.identity);
+        GameObject partFab = Instantiate(database.GetRandomBunkerByType(BunkerPartType.TOWERBASE), transform.position, Quaternion.identity);
         BunkerPart part = partFab.GetComponent<BunkerPart>();
         BunkerPart lastpart = part;
         addPart(part);
@@ -48,7 +48,7 @@ public class Bunker : MonoBehaviour
         int weaponRand = Random.Range(0, weaponID);
         if (weaponRand == 0)
         {
-            partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.BASETURRET), part.GetFirstPointByType(BunkerPartType.BASETURRET), Quaternion.identity);
+            partFab = Instantiate(database.GetRandomBunkerByType(BunkerPartType.BASETURRET), part.GetFirstPointByType(BunkerPartType.BASETURRET), Quaternion.identity);
             // Under its point, like the turrets, so the base's death reaches it.
             BunkerPart.BunkerPoint[] basePoints = part.GetPointsByType(BunkerPartType.BASETURRET);
             partFab.transform.SetParent(basePoints[basePoints.Length - 1].point);
@@ -57,7 +57,7 @@ public class Bunker : MonoBehaviour
         //generacion de numero aleatorio de plataformas de la torre
         for (int i = 0; i < towerSize-2; i++)
         {
-            partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.TOWERPART), part.GetFirstPointByType(BunkerPartType.TOWERPART), Quaternion.identity);
+            partFab = Instantiate(database.GetRandomBunkerByType(BunkerPartType.TOWERPART), part.GetFirstPointByType(BunkerPartType.TOWERPART), Quaternion.identity);
             part = partFab.GetComponent<BunkerPart>();
             lastpart = part;
             addPart(part);
@@ -66,7 +66,7 @@ public class Bunker : MonoBehaviour
         }
 
         //generacion de la plataforma superior de la torre
-        partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.TOWERTOP), lastpart.GetFirstPointByType(BunkerPartType.TOWERPART), Quaternion.identity);
+        partFab = Instantiate(database.GetRandomBunkerByType(BunkerPartType.TOWERTOP), lastpart.GetFirstPointByType(BunkerPartType.TOWERPART), Quaternion.identity);
         part = partFab.GetComponent<BunkerPart>();
         addPart(part);
 
@@ -84,7 +84,7 @@ public class Bunker : MonoBehaviour
             int sideRand = Random.Range(0, sideRate);
             if (sideRand == 0)
             {
-                GameObject partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.SIDE), points[i].point.position, Quaternion.identity);
+                GameObject partFab = Instantiate(database.GetRandomBunkerByType(BunkerPartType.SIDE), points[i].point.position, Quaternion.identity);
                 BunkerPart part = partFab.GetComponent<BunkerPart>();
                 partFab.transform.SetParent(points[i].point);
                 part.OrderLayers(points[i].pointLayer);
@@ -106,7 +106,7 @@ public class Bunker : MonoBehaviour
                 int weaponRandom = Random.Range(0, weaponSpawn);
                 if (weaponRandom == 0)
                 {
-                    GameObject partFab = (GameObject)Instantiate(database.GetRandomBunkerByType(BunkerPartType.TURRET), points[j].point.position, Quaternion.identity);
+                    GameObject partFab = Instantiate(database.GetRandomBunkerByType(BunkerPartType.TURRET), points[j].point.position, Quaternion.identity);
                     // Turrets are parented to their mount point so they move and get destroyed
                     // with the part.
                     partFab.transform.SetParent(points[j].point);

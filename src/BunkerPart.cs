@@ -35,7 +35,7 @@ public class BunkerPart : BasicEntity
     private float emmisionRate;
     private AudioClip[] explosionSounds;
     private Animator anim;
-    private ParticleSystem.EmissionModule ras;
+    private ParticleSystem.EmissionModule emission;
     private int particlesCount;
 
 	// Use this for initialization
@@ -43,7 +43,7 @@ public class BunkerPart : BasicEntity
     {
         if (explosions != null)
         {
-            ras = explosions.emission;
+            emission = explosions.emission;
         }
         anim = GetComponent<Animator>();
         if (bunk != null)
@@ -69,7 +69,7 @@ public class BunkerPart : BasicEntity
         {
             // Parts without a death animation show the death through the particle emission
             // instead.
-            ras.enabled = true;
+            emission.enabled = true;
         }
     }
 

@@ -32,7 +32,7 @@ public class DisposableObject : MonoBehaviour
 
         // Seconds between rotation steps, e.g. 12 frames give one step every 1/12 s;
         // rotationFrames of 0 gives infinity and no steps.
-        rotationTime = 1f / (rotationFrames * 1f);
+        rotationTime = 1f / rotationFrames;
 
     }
 

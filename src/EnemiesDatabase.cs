@@ -42,12 +42,12 @@ public class EnemiesDatabase : ScriptableObject
     /// </summary>
     public GameObject getSpecialSyveren()
     {
-        float mA = 0;
+        float total = 0;
 
         foreach (SpecialSyveren sg in specialGokhans)
-            mA += sg.prob;
+            total += sg.prob;
 
-        float rand = GameManager.gManager.getRange(0, mA);
+        float rand = GameManager.gManager.getRange(0, total);
 
         for(int i=0;i<specialGokhans.Length;i++)
         {
@@ -65,7 +65,6 @@ public class EnemiesDatabase : ScriptableObject
     /// </summary>
     public GameObject getEnemy(int i, int multiplier)
     {
-        GameObject returnObject = null;
         int j = 0;
         // Starts with one empty slot, so when nothing matches the result is null instead of an
         // exception.
@@ -86,9 +85,7 @@ public class EnemiesDatabase : ScriptableObject
             }
         }
         // The int overload excludes j, so every match can be chosen and none is skipped.
-        int range = Random.Range(0, j);
-        returnObject = oArray[range];
-        return returnObject;
+        return oArray[Random.Range(0, j)];
     }
 
     /// <summary>

@@ -34,14 +34,14 @@ public class SceneObject : MonoBehaviour
     {
         get
         {
-            int aux = 0;
+            int total = 0;
 
             foreach (StructObj a in objects)
             {
-                aux += database.enemyTypes[a.selectedEnemy].enemyLvl;
+                total += database.enemyTypes[a.selectedEnemy].enemyLvl;
             }
 
-            return aux;
+            return total;
         }
     }
 

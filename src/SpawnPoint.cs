@@ -107,7 +107,7 @@ public class SpawnPoint : MonoBehaviour
 						do {
 							spawned [i] = actualSpawn.spawnCap (spawned [i]);
 							ProhSyveren g = spawned [i].GetComponent<ProhSyveren> ();
-							if (spawned [i].GetComponent<ProhSyveren> () != null) {
+							if (g != null) {
 								if (chunkId < GameManager.gManager.levelGenerator.chunks.Count - 1) {
 									g.chunkId = chunkId;
 									end = true;
@@ -145,7 +145,7 @@ public class SpawnPoint : MonoBehaviour
 					do {
 						spawned = actualSpawn.spawnCap (spawned);
 						ProhSyveren g = spawned.GetComponent<ProhSyveren> ();
-						if (spawned.GetComponent<ProhSyveren> () != null) {
+						if (g != null) {
 							if (chunkId < GameManager.gManager.levelGenerator.chunks.Count - 1) {
 								g.chunkId = chunkId;
 								end = true;
@@ -181,7 +181,7 @@ public class SpawnPoint : MonoBehaviour
 		if (replaceSceneObject != null) {
 			begin = true;
 			end = true;
-			GameObject g = (GameObject)Instantiate (replaceSceneObject, this.transform.position, Quaternion.identity);
+			GameObject g = Instantiate (replaceSceneObject, this.transform.position, Quaternion.identity);
 			g.BroadcastMessage ("Begin", SendMessageOptions.DontRequireReceiver);
 			spawnedObjects.Add (g);
 			return;
@@ -193,7 +193,7 @@ public class SpawnPoint : MonoBehaviour
 		if (spawn != null) {
 			// The database result is used as a template and copied; the copy is what gets
 			// destroyed when spawning ends.
-			actualSpawn = (SceneObject)Instantiate (spawn, this.transform.position, Quaternion.identity);
+			actualSpawn = Instantiate (spawn, this.transform.position, Quaternion.identity);
 			actualSpawn.transform.eulerAngles = new Vector3 (0, 0, angle);
 			actualSpawn.gameObject.SetActive (true);
 			if (spawnType == SpawnType.sequential) {

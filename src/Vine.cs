@@ -114,7 +114,7 @@ public class Vine : MonoBehaviour
     private void SpawnEnemy()
     {
         //Obtiene un nuevo enemigo del pool de enemigos
-        GameObject instance = (GameObject)Instantiate(pool.getEnemy(SyverenId, GameManager.gManager.multiplicador), spawner.transform.position, Quaternion.identity);
+        GameObject instance = Instantiate(pool.getEnemy(SyverenId, GameManager.gManager.multiplicador), spawner.transform.position, Quaternion.identity);
         instance.SendMessage("setMultiplier", multiplier, SendMessageOptions.DontRequireReceiver);
         instance.SendMessage("Activate", multiplier, SendMessageOptions.DontRequireReceiver);
         GameManager.gManager.cameraManager.enemies.Add(instance);
