@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// Bunkers and turrets (job 13).
+/// Bunkers and turrets.
 public class BunkerTests
 {
 	static GameObject Part(string name, BunkerPartType type, params object[] points)

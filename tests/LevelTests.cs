@@ -4,7 +4,7 @@ using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine;
 using Xunit;
 
-/// Level generation (job 10) and the chunks (job 11).
+/// Level generation and the chunks.
 public class LevelTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }

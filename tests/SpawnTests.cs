@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// Spawning (job 12): groups, spawn points, the databases' picks, vines, doors and the P spawner.
+/// Spawning: groups, spawn points, the databases' picks, vines, doors and the P spawner.
 public class SpawnTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }

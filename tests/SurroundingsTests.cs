@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// Surroundings (job 14): parallax, signals, platforms, kill zones, music and sounds, debris.
+/// Surroundings: parallax, signals, platforms, kill zones, music and sounds, debris.
 public class SurroundingsTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }
