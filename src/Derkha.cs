@@ -83,22 +83,20 @@ public class Derkha : BasicEntity
     {
         //Check for borders
         timeWait += Time.deltaTime;
-        Rect gizmo;
-        gizmo = new Rect();
+        Rect border = new Rect();
         // The inner rect is the screen narrowed by one box width, so the enemy walks back in
         // before it leaves the view.
-        gizmo.size = (GameManager.gManager.camara.screenRect.size) + new Vector2(-box.size.x, 0f);
-        gizmo.center = (GameManager.gManager.camara.screenRect.center);
+        border.size = (GameManager.gManager.camara.screenRect.size) + new Vector2(-box.size.x, 0f);
+        border.center = (GameManager.gManager.camara.screenRect.center);
 
-        Rect gizmo2;
-        gizmo2 = new Rect();
+        Rect fleeArea = new Rect();
         // The flee rect is narrower still (1.5 box widths), so fleeing stops short of the border
         // check above and the two don't push against each other.
-        gizmo2.size = (GameManager.gManager.camara.screenRect.size) + new Vector2(-box.size.x*1.5f, 0f);
-        gizmo2.center = (GameManager.gManager.camara.screenRect.center);
+        fleeArea.size = (GameManager.gManager.camara.screenRect.size) + new Vector2(-box.size.x*1.5f, 0f);
+        fleeArea.center = (GameManager.gManager.camara.screenRect.center);
 
 
-        if (transform.position.x > gizmo.xMax || transform.position.x < gizmo.xMin)
+        if (transform.position.x > border.xMax || transform.position.x < border.xMin)
         {
 
             delayCount += Time.deltaTime;
@@ -106,7 +104,7 @@ public class Derkha : BasicEntity
             // resets only when the enemy is standing still.
             if (delayCount >= totalDelayTime)
             {
-                if (transform.position.x > gizmo.center.x)
+                if (transform.position.x > border.center.x)
                 {
                     if (flipped) Flip();
                     rigid.velocity = new Vector2(-walkVelocity, rigid.velocity.y);
@@ -121,7 +119,7 @@ public class Derkha : BasicEntity
         else
         {
 
-            if (EnemFunc.DetectPlayer(transform.position, scareRange) && gizmo2.Contains(transform.position))
+            if (EnemFunc.DetectPlayer(transform.position, scareRange) && fleeArea.Contains(transform.position))
             {
                 //Moves away from player
                 delayCount += Time.deltaTime;
@@ -242,20 +240,20 @@ public class Derkha : BasicEntity
         DieShout();
 
         // The corpse is a separate object that dies at once with the same facing and damage type.
-        GameObject boss = (GameObject) Instantiate(syveren, transform.position, Quaternion.identity);
-        FootEnemy boss2 = boss.GetComponent<FootEnemy>();
+        GameObject corpse = Instantiate(syveren, transform.position, Quaternion.identity);
+        FootEnemy soldier = corpse.GetComponent<FootEnemy>();
 
         if (flipped)
-        {boss2.Flip();}
+        {soldier.Flip();}
 
-        boss2.life = 0;
-        boss2.forceDie(damageType);
+        soldier.life = 0;
+        soldier.forceDie(damageType);
 
         foreach(GameObject st in objects)
         {
-            GameObject eff = (GameObject)Instantiate(st, transform.position, Quaternion.identity);
-            DisposableObject effect = eff.GetComponent<DisposableObject>();
-            effect.directionVel = new Vector2(Random.Range(-3f, 3f), Random.Range(2f, 6f));
+            GameObject piece = Instantiate(st, transform.position, Quaternion.identity);
+            DisposableObject debris = piece.GetComponent<DisposableObject>();
+            debris.directionVel = new Vector2(Random.Range(-3f, 3f), Random.Range(2f, 6f));
         }
 
         // Destroyed right away, so DestroyItself only runs if life runs out without Die.

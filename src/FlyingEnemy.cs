@@ -175,14 +175,13 @@ public class FlyingEnemy : BasicEntity
 
     private Vector2 ClampedVector(float x, float y){
 
-        Rect gizmo;
-        gizmo = new Rect();
+        Rect area = new Rect();
         // Screen rect shrunk by half the sprite size on each side so targets keep the sprite inside
         // the view.
-        gizmo.size = (GameManager.gManager.camara.screenRect.size) - (Vector2)sprite.sprite.bounds.size;
-        gizmo.center = (GameManager.gManager.camara.screenRect.center);
+        area.size = (GameManager.gManager.camara.screenRect.size) - (Vector2)sprite.sprite.bounds.size;
+        area.center = (GameManager.gManager.camara.screenRect.center);
 
-        return new Vector2(Mathf.Clamp(x, gizmo.xMin, gizmo.xMax), Mathf.Clamp(y, gizmo.yMin, gizmo.yMax));
+        return new Vector2(Mathf.Clamp(x, area.xMin, area.xMax), Mathf.Clamp(y, area.yMin, area.yMax));
     }
 
     void moveToPlayer()
@@ -240,7 +239,7 @@ public class FlyingEnemy : BasicEntity
             shootDirection = 0;
         }
 
-        flitTo(clampPos);
+        flipTo(clampPos);
 
         if (deltaTime >= finalWaitTime)
         {
@@ -301,7 +300,7 @@ public class FlyingEnemy : BasicEntity
         }
     }
 
-    private void flitTo(Vector2 v)
+    private void flipTo(Vector2 v)
     {
         if(v.x > rigid.position.x && !flipped)
         {
@@ -356,23 +355,23 @@ public class FlyingEnemy : BasicEntity
     public void DestroyItself()
     {
         // Death turns into a soldier corpse, with the helmet and jetpack thrown upward at random.
-        GameObject gok = (GameObject)Instantiate(syveren, transform.position, Quaternion.identity);
-        FootEnemy boss = gok.GetComponent<FootEnemy>();
+        GameObject gok = Instantiate(syveren, transform.position, Quaternion.identity);
+        FootEnemy soldier = gok.GetComponent<FootEnemy>();
 
         if (flipped)
-        { boss.Flip(); }
+        { soldier.Flip(); }
 
-        boss.DamageTypes(damageType);
-        boss.life = 0;
-        boss.Die();
+        soldier.DamageTypes(damageType);
+        soldier.life = 0;
+        soldier.Die();
 
-        gok = (GameObject)Instantiate(helmet, transform.position, Quaternion.identity);
-        DisposableObject effect = gok.GetComponent<DisposableObject>();
-        effect.directionVel = new Vector2(Random.Range(-3f, 3f), Random.Range(2f, 6f));
+        gok = Instantiate(helmet, transform.position, Quaternion.identity);
+        DisposableObject debris = gok.GetComponent<DisposableObject>();
+        debris.directionVel = new Vector2(Random.Range(-3f, 3f), Random.Range(2f, 6f));
 
-        gok = (GameObject)Instantiate(jetpack, transform.position, Quaternion.identity);
-        effect = gok.GetComponent<DisposableObject>();
-        effect.directionVel = new Vector2(Random.Range(-3f, 3f), Random.Range(2f, 6f));
+        gok = Instantiate(jetpack, transform.position, Quaternion.identity);
+        debris = gok.GetComponent<DisposableObject>();
+        debris.directionVel = new Vector2(Random.Range(-3f, 3f), Random.Range(2f, 6f));
 
 
         Destroy(gameObject);

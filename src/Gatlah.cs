@@ -123,12 +123,12 @@ public class Gatlah : BasicEntity
     {
         GameObject current = Instantiate(syveren, transform.position, Quaternion.identity);
 
-        FootEnemy goth = current.GetComponent<FootEnemy>();
+        FootEnemy soldier = current.GetComponent<FootEnemy>();
 
         if (flipped)
-            goth.Flip();
+            soldier.Flip();
 
-        goth.setExplosionDie();
+        soldier.setExplosionDie();
 
     }//instantiateSyveren
 

@@ -267,15 +267,15 @@ public class GoSmekyah : BasicEntity {
 
     public void instantiateSyveren()
     {
-        GameObject current = (GameObject)Instantiate(
+        GameObject current = Instantiate(
             pool.getEnemy(SyverenId, GameManager.gManager.multiplicador),
             spawner.transform.position, Quaternion.identity);
-        FootEnemy goth = current.GetComponent<FootEnemy>();
+        FootEnemy soldier = current.GetComponent<FootEnemy>();
         if (flipped)
-            goth.Flip();
+            soldier.Flip();
 
         // The spawn is given explosion death before it runs any frame.
-        goth.setExplosionDie();
+        soldier.setExplosionDie();
     }//instantiateSyveren
 
     public void shakeCamera()

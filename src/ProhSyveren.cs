@@ -88,10 +88,10 @@ public class ProhSyveren : BasicEntity
         {
             UI.SetActive(showUI);
 
-            Rect pos = GameManager.gManager.camara.screenRect;
+            Rect screen = GameManager.gManager.camara.screenRect;
             // Keeps the UI box pinned to the bottom-right corner of the camera rect every frame
             // after movement.
-            UI.transform.position = new Vector3(pos.xMax - UIBox.size.x / 2, pos.yMin + UIBox.size.y / 2);
+            UI.transform.position = new Vector3(screen.xMax - UIBox.size.x / 2, screen.yMin + UIBox.size.y / 2);
         }
         else
         {

@@ -139,7 +139,7 @@ public class ShieldSyveren : BasicEntity
 
     void forceDie()
     {
-        GameObject obj = (GameObject)Instantiate(prefabs[0], spawnPoints[0].position, Quaternion.identity);
+        GameObject obj = Instantiate(prefabs[0], spawnPoints[0].position, Quaternion.identity);
         // The replacement FootEnemy is killed at once with the last damage type, so the death
         // plays with the right effect.
         obj.GetComponent<FootEnemy>().forceDie(damageType);
@@ -160,9 +160,9 @@ public class ShieldSyveren : BasicEntity
         // long as prefabs.
         for (int i = 1; i < prefabs.Length; i++)
         {
-            GameObject obj = (GameObject)Instantiate(prefabs[i], spawnPoints[i].position, Quaternion.identity);
-            DisposableObject dObj = obj.GetComponent<DisposableObject>();
-            dObj.directionVel = new Vector2(Random.Range(-3.0f, 3.0f), Random.Range(2.0f, 6.0f));
+            GameObject obj = Instantiate(prefabs[i], spawnPoints[i].position, Quaternion.identity);
+            DisposableObject debris = obj.GetComponent<DisposableObject>();
+            debris.directionVel = new Vector2(Random.Range(-3.0f, 3.0f), Random.Range(2.0f, 6.0f));
         }
     }
 
@@ -222,33 +222,33 @@ public class ShieldSyveren : BasicEntity
     float GetNearestPlayerDistance()
     {
         // Assumes savedPlayers is non-empty. Distance is horizontal only.
-        float initial = Mathf.Abs(GameManager.gManager.savedPlayers[0].position.x - transform.position.x);
+        float nearest = Mathf.Abs(GameManager.gManager.savedPlayers[0].position.x - transform.position.x);
 
         for (int i = 0; i < GameManager.gManager.savedPlayers.Length; i++)
         {
-            float pivot = Mathf.Abs(GameManager.gManager.savedPlayers[i].position.x - transform.position.x);
+            float dist = Mathf.Abs(GameManager.gManager.savedPlayers[i].position.x - transform.position.x);
 
-            if (pivot < initial)
+            if (dist < nearest)
             {
-                initial = pivot;
+                nearest = dist;
             }
         }
 
-        return initial;
+        return nearest;
     }
 
     PlayerData GetNearestPlayer()
     {
-        float initial = Mathf.Abs(GameManager.gManager.savedPlayers[0].position.x - transform.position.x);
+        float nearest = Mathf.Abs(GameManager.gManager.savedPlayers[0].position.x - transform.position.x);
         PlayerData pl = GameManager.gManager.savedPlayers[0];
 
         for (int i = 0; i < GameManager.gManager.savedPlayers.Length; i++)
         {
-            float pivot = Mathf.Abs(GameManager.gManager.savedPlayers[i].position.x - transform.position.x);
+            float dist = Mathf.Abs(GameManager.gManager.savedPlayers[i].position.x - transform.position.x);
 
-            if (pivot < initial)
+            if (dist < nearest)
             {
-                initial = pivot;
+                nearest = dist;
                 pl = GameManager.gManager.savedPlayers[i];
             }
         }
