@@ -48,7 +48,7 @@ public class Banzah : BasicEntity {
 	float chatThreshold;
 	
 
-	Banzah.State currentState;
+	State currentState;
 
 	public bool onCamera;
 
@@ -86,9 +86,9 @@ public class Banzah : BasicEntity {
 			// The cast starts at the collider centre with half the box size and reaches a quarter
 			// of its height plus a small margin below, so it only hits ground right under the
 			// feet.
-			RaycastHit2D raycast = Physics2D.BoxCast(new Vector2(base.transform.position.x + box.offset.x, base.transform.position.y + box.offset.y), box.size/2, 0,Vector2.down, box.size.y/4 + 0.04f, ground);
-			anim.SetBool("Grounded", (bool)raycast);
-			grounded = (bool)raycast;
+			RaycastHit2D raycast = Physics2D.BoxCast(new Vector2(transform.position.x + box.offset.x, transform.position.y + box.offset.y), box.size/2, 0,Vector2.down, box.size.y/4 + 0.04f, ground);
+			anim.SetBool("Grounded", raycast);
+			grounded = raycast;
 
 			
 			if (currentState != null ) {
@@ -100,15 +100,15 @@ public class Banzah : BasicEntity {
 			// While dead, hitCount 2 marks that the body has already been snapped to the ground,
 			// so this runs until the first ground hit only.
 			if ( damageType == -1 && hitCount != 2) {
-				RaycastHit2D raycast = Physics2D.BoxCast(new Vector2(base.transform.position.x + box.offset.x, base.transform.position.y + box.offset.y), box.size/2, 0,Vector2.down, 0.05f, ground);
-				anim.SetBool("Grounded", (bool)raycast);
+				RaycastHit2D raycast = Physics2D.BoxCast(new Vector2(transform.position.x + box.offset.x, transform.position.y + box.offset.y), box.size/2, 0,Vector2.down, 0.05f, ground);
+				anim.SetBool("Grounded", raycast);
 
 				if ( raycast ) {
 					rigid.velocity = Vector2.zero;
 					// Snaps to the hit point and clears the z rotation so the death animation
 					// plays upright on the floor.
-					base.transform.position = raycast.point;
-					base.transform.eulerAngles = new Vector3(base.transform.eulerAngles.x, base.transform.eulerAngles.y, 0);
+					transform.position = raycast.point;
+					transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
 
 					hitCount = 2;
 
@@ -128,7 +128,7 @@ public class Banzah : BasicEntity {
 
 	void Idle() {
 
-		if (GameManager.gManager.enemiesAlerted || EnemFunc.DetectPlayerXY(base.transform.position, detectionRange)) {
+		if (GameManager.gManager.enemiesAlerted || EnemFunc.DetectPlayerXY(transform.position, detectionRange)) {
 			currentState = Aware;
 			anim.SetTrigger("StartEngage");
 		}
@@ -152,7 +152,7 @@ public class Banzah : BasicEntity {
 			currentState = startBuff;
 		}
 
-		else if ( EnemFunc.DetectPlayer(base.transform.position, backStepRange)) {
+		else if ( EnemFunc.DetectPlayer(transform.position, backStepRange)) {
 			int randomAction = Random.Range(0,2);
 			
 			if (randomAction == 0 ) {
@@ -164,7 +164,7 @@ public class Banzah : BasicEntity {
 		}
 
 
-		else if (!EnemFunc.DetectPlayer(base.transform.position, backStepRange) && EnemFunc.DetectPlayer(base.transform.position, attackRange) ) {
+		else if (!EnemFunc.DetectPlayer(transform.position, backStepRange) && EnemFunc.DetectPlayer(transform.position, attackRange) ) {
 			int randomAction = Random.Range(0,2);
 			
 			if (randomAction == 0 ) {
@@ -175,7 +175,7 @@ public class Banzah : BasicEntity {
 			}	
 		}
 
-		else if (	!EnemFunc.DetectPlayer(base.transform.position,attackRange)		) {
+		else if (	!EnemFunc.DetectPlayer(transform.position,attackRange)		) {
 			int randomAction = Random.Range(0,2);
 			if (randomAction == 0 ) {
 				currentState = StartMoving;
@@ -225,7 +225,7 @@ public class Banzah : BasicEntity {
 	void Moving () {
 		rigid.velocity = new Vector2(moveVelocity * flipMultiplier, rigid.velocity.y);
 
-		if (EnemFunc.DetectPlayer(base.transform.position, attackRange)) {
+		if (EnemFunc.DetectPlayer(transform.position, attackRange)) {
 			int randomCombo = Random.Range(0,2);
 
 
@@ -247,16 +247,16 @@ public class Banzah : BasicEntity {
 	}
 
 	void FrontJumping () {
-		RaycastHit2D raycast = Physics2D.BoxCast(new Vector2(base.transform.position.x + box.offset.x, base.transform.position.y + box.offset.y), box.size, 0,Vector2.down, 0.04f, ground);
+		RaycastHit2D raycast = Physics2D.BoxCast(new Vector2(transform.position.x + box.offset.x, transform.position.y + box.offset.y), box.size, 0,Vector2.down, 0.04f, ground);
 
-		if ( (bool) raycast) {
+		if (raycast) {
 			if (rigid.velocity.y <= 0 ) {
 				currentState = StartStrafe;
 			}
 		}
 	}
 	void StartPlunge () {
-		Vector2 v = EnemFunc.GetNearestPlayerDistance(base.transform.position);
+		Vector2 v = EnemFunc.GetNearestPlayerDistance(transform.position);
 
 		// Adds a vertical term scaled by gravity and gravityScale so the plunge arcs up before
 		// falling on the player.
@@ -294,7 +294,7 @@ public class Banzah : BasicEntity {
 
 		if (timeCount >= strafeTime) {
 			// If the player is above, it walks toward them rather than choosing again.
-			if (EnemFunc.GetNearestPlayerDistance(base.transform.position).y - base.transform.position.y > 0 ) {
+			if (EnemFunc.GetNearestPlayerDistance(transform.position).y - transform.position.y > 0 ) {
 				currentState = Moving;
 			}
 			else {
@@ -326,10 +326,10 @@ public class Banzah : BasicEntity {
 
 	void FlipToPlayer () {
 		// flipped true means facing left; turns only when the player is on the other side.
-		if (EnemFunc.GetNearestPlayer(base.transform.position).position.x < base.transform.position.x && flipped) {
+		if (EnemFunc.GetNearestPlayer(transform.position).position.x < transform.position.x && flipped) {
 			Flip();
 		}
-		else if (EnemFunc.GetNearestPlayer(base.transform.position).position.x > base.transform.position.x && !flipped) {
+		else if (EnemFunc.GetNearestPlayer(transform.position).position.x > transform.position.x && !flipped) {
 			Flip();
 		}
 	}
@@ -337,22 +337,22 @@ public class Banzah : BasicEntity {
 	public override void Flip () {
 		base.Flip();
 		
-		base.transform.localScale = new Vector3(base.transform.localScale.x * -1, base.transform.localScale.y,base.transform.localScale.z);
+		transform.localScale = new Vector3(transform.localScale.x * -1, transform.localScale.y,transform.localScale.z);
 
 	}
 
 	public void FireProjectile (int b) {
 
-		float i = projectile.angle;
+		float ang = projectile.angle;
 
 		if (!flipped) {
-			EnemFunc.FireProjectile(projectile.id, shooter.position, true , projectile.velocity, i);
+			EnemFunc.FireProjectile(projectile.id, shooter.position, true , projectile.velocity, ang);
 		}
 		else {
 			// Mirrors the launch angle across the vertical axis when facing left, for example 30
 			// becomes 150.
-			i = 180f - i;
-			EnemFunc.FireProjectile(projectile.id, shooter.position, true, projectile.velocity, i);
+			ang = 180f - ang;
+			EnemFunc.FireProjectile(projectile.id, shooter.position, true, projectile.velocity, ang);
 		}
 
 	}

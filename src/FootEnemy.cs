@@ -71,8 +71,7 @@ public class FootEnemy : BasicEntity
 
         // Each instance gets its own attack range inside rAttackRange, for example 4 to 6 may give
         // 5.3. This is rolled before the early return below, so a preset state still gets a range.
-        float rAtt = Random.Range(rAttackRange.x, rAttackRange.y);
-        attackRange = rAtt;
+        attackRange = Random.Range(rAttackRange.x, rAttackRange.y);
         // A state assigned before Start runs (for example through SetAction) is kept rather than
         // overwritten by the chat or engage choice.
         if (currentState != null) return;
@@ -841,7 +840,6 @@ public class FootEnemy : BasicEntity
 
     public Vector2 calcEndPos()
     {
-        Vector2 v = Vector2.zero;
         float x = 0;
         if (projectiles.Length > 0)
         {
@@ -854,28 +852,23 @@ public class FootEnemy : BasicEntity
         }
         float y = shooter.transform.position.y;
 
-        v = new Vector2(x, y);
-        return v;
+        return new Vector2(x, y);
     }
 
     public Vector2 calcVector()
     {
-        Vector2 v = Vector2.zero;
         // Together with calcEndVector, this returns a control point offset by v·cosθ/(g/2)
         // horizontally and v·sinθ/3 vertically.
         float x = -(projectiles[selectedProj].velocity * Mathf.Cos(projectiles[selectedProj].angle * Mathf.Deg2Rad) / (Physics2D.gravity.magnitude / 2)) + shooter.transform.position.x;
         float y = projectiles[selectedProj].velocity * Mathf.Sin(projectiles[selectedProj].angle * Mathf.Deg2Rad) / 3 + shooter.transform.position.y;
-        v = new Vector2(x, y);
-        return v;
+        return new Vector2(x, y);
     }
 
     public Vector2 calcEndVector()
     {
-        Vector2 v = Vector2.zero;
         float x = projectiles[selectedProj].velocity * Mathf.Cos(projectiles[selectedProj].angle * Mathf.Deg2Rad) / (Physics2D.gravity.magnitude / 2) + calcEndPos().x;
         float y = projectiles[selectedProj].velocity * Mathf.Sin(projectiles[selectedProj].angle * Mathf.Deg2Rad) / 3 + calcEndPos().y;
-        v = new Vector2(x, y);
-        return v;
+        return new Vector2(x, y);
     }
 
     private void FlipToPlayer()
@@ -928,8 +921,7 @@ public class FootEnemy : BasicEntity
     {
         // Only forced action 1 is handled. Any other value leaves the state unchanged, so
         // startEngaging calls this again next frame.
-        int fa = GameManager.gManager.forcedAction;
-        switch (fa)
+        switch (GameManager.gManager.forcedAction)
         {
             case 1:
                 if (EnemFunc.DetectPlayer(transform.position, attackRange))

@@ -286,16 +286,16 @@ public class Gakhen_Smekyar : BasicEntity {
 		backgroundPart.transform.SetParent (null);
 		backgroundPart.GetComponent<Animator> ().enabled = true;
 
-		var emisionCompTop = frontParticleSystem.shape;
+		var shapeTop = frontParticleSystem.shape;
 		// The emitter spans the front body: its radius is half the distance from the first section
 		// to the tail, and it is centred between them.
-		emisionCompTop.radius = Mathf.Abs(frontSections [0].transform.position.x - tailPoint.transform.position.x) / 2;
+		shapeTop.radius = Mathf.Abs(frontSections [0].transform.position.x - tailPoint.transform.position.x) / 2;
 		frontParticleSystem.transform.position = new Vector3 ((frontSections [0].transform.position.x + tailPoint.transform.position.x) / 2 +0.5f, frontParticleSystem.transform.position.y, frontParticleSystem.transform.position.z);
 
-		var emisionCompBot = backParticleSystem.shape;
+		var shapeBot = backParticleSystem.shape;
 		// The radius is multiplied by the background scale because the particle shape radius does
 		// not follow the parent's localScale.
-		emisionCompBot.radius = Mathf.Abs (backHeadPoint.transform.position.x - backTailPoint.transform.position.x) / 2 * Mathf.Abs (backgroundPart.transform.localScale.x);
+		shapeBot.radius = Mathf.Abs (backHeadPoint.transform.position.x - backTailPoint.transform.position.x) / 2 * Mathf.Abs (backgroundPart.transform.localScale.x);
 		backParticleSystem.transform.position = new Vector3 ((backHeadPoint.transform.position.x + backTailPoint.transform.position.x) / 2 , backParticleSystem.transform.position.y, backParticleSystem.transform.position.z);
 
 
@@ -381,14 +381,14 @@ public class Gakhen_Smekyar : BasicEntity {
 		float x = Mathf.Abs (frontSections [0].transform.position.x - frontSections [1].transform.position.x);
 		float y = Mathf.Abs (frontSections [1].transform.position.x - frontSections [2].transform.position.x);
 		for (int i = 2; i < frontSections.Length; i++) {
-			frontSections [i].transform.position = new Vector3 (frontSections [0].transform.position.x - (x + y) * (int)(i / 2) - i % 2 * x, 
+			frontSections [i].transform.position = new Vector3 (frontSections [0].transform.position.x - (x + y) * (i / 2) - i % 2 * x, 
 				frontSections [i % 2].transform.position.y, frontSections [0].transform.position.z);
 		}
 		// The end piece keeps its authored gap e behind section 2, and that gap is applied after
 		// the last section, index numberOfSections-1.
 		float e = Mathf.Abs (frontSections [2].transform.position.x - frontEnd.transform.position.x);
 		int itot = (numberOfSections -1);
-		frontEnd.transform.position = new Vector3 (frontSections [0].transform.position.x - (x + y) * (int)(itot / 2) - itot % 2 * x - e, 
+		frontEnd.transform.position = new Vector3 (frontSections [0].transform.position.x - (x + y) * (itot / 2) - itot % 2 * x - e, 
 			frontSections [0].transform.position.y, frontSections [0].transform.position.z);
 
 		x = Mathf.Abs (backgroundSections [0].transform.position.x - backgroundSections [1].transform.position.x);
@@ -396,11 +396,11 @@ public class Gakhen_Smekyar : BasicEntity {
 		for (int i = 2; i < backgroundSections.Length; i++) {
 			// The background extends in the opposite direction, so the offsets are added instead
 			// of subtracted.
-			backgroundSections [i].transform.position = new Vector3 (backgroundSections [0].transform.position.x + (x + y) * (int)(i / 2) + i % 2 * x, 
+			backgroundSections [i].transform.position = new Vector3 (backgroundSections [0].transform.position.x + (x + y) * (i / 2) + i % 2 * x, 
 				backgroundSections [i % 2].transform.position.y, backgroundSections [0].transform.position.z);
 		}
 		e = Mathf.Abs (backgroundSections [2].transform.position.x - backgroundEnd.transform.position.x);
-		backgroundEnd.transform.position = new Vector3 (backgroundSections [0].transform.position.x + (x + y) * (int)(itot / 2) + itot % 2 * x + e, 
+		backgroundEnd.transform.position = new Vector3 (backgroundSections [0].transform.position.x + (x + y) * (itot / 2) + itot % 2 * x + e, 
 			backgroundSections [0].transform.position.y, backgroundSections [0].transform.position.z);
 	}
 
@@ -616,8 +616,8 @@ public class Gakhen_Smekyar : BasicEntity {
 		att = Attack.Idle;
 		missiles = 0;
 		boxWalk.enabled = false;
-		var emisionCompBot = frontParticleSystem.emission;
-		emisionCompBot.enabled = true;
+		var emisionCompTop = frontParticleSystem.emission;
+		emisionCompTop.enabled = true;
 	}
 
 	void shootProjectile(int i){

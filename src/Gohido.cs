@@ -54,7 +54,7 @@ public class Gohido : BasicEntity {
             {
                 FlipToPlayer();
             }
-            else if(flipping)
+            else
             {
                 if(anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
                     anim.SetInteger("Action", 0);

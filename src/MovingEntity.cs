@@ -67,7 +67,7 @@ public class MovingEntity : MonoBehaviour {
 				}
 
 				col.gameObject.transform.SetParent(transform);
-				players.Add(col.gameObject.GetComponent<BasicPlayer>());
+				players.Add(player);
 			}
 		}
 
