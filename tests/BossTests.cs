@@ -2,7 +2,7 @@ using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine;
 using Xunit;
 
-/// Gakhen_Smekyar, the boss (job 24).
+/// Gakhen_Smekyar, the boss.
 public class BossTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }

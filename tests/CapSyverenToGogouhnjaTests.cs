@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// CapSyveren (22), Derkha (23), Gatlah (25), GoSmekyah (26) and Gogouhnja (27).
-public class EnemyTests2
+/// CapSyveren, Derkha, Gatlah, GoSmekyah and Gogouhnja.
+public class CapSyverenToGogouhnjaTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }
 

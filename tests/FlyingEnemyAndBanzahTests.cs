@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// FlyingEnemy (job 20) and Banzah (job 21).
-public class EnemyTests1
+/// FlyingEnemy and Banzah.
+public class FlyingEnemyAndBanzahTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// BasicEntity's rules and FootEnemy (job 19).
+/// BasicEntity's rules and FootEnemy.
 public class FootEnemyTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }

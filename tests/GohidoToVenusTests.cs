@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// Gohido (28), Gosesh (29), Gosniguh (30), Grahsider (31), Kohtni (32), ProhSyveren (33),
-/// ShieldSyveren (34), TankEnemy (35) and Venus (36).
-public class EnemyTests3
+/// Gohido, Gosesh, Gosniguh, Grahsider, Kohtni, ProhSyveren, ShieldSyveren, TankEnemy and
+/// Venus.
+public class GohidoToVenusTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }
 
