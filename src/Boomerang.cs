@@ -100,9 +100,8 @@ public class Boomerang : Bullet {
 				}
 				else
 				{
-					const float rad2deg = 180 / Mathf.PI;
 					Vector2 dV2 = target.position - transform.position ;
-					float ang = Mathf.Atan2( dV2.y, dV2.x ) * rad2deg;
+					float ang = Mathf.Atan2( dV2.y, dV2.x ) * Mathf.Rad2Deg;
 					Quaternion q = Quaternion.Euler(0,0,ang);
 					// Turning is capped at rotationSpeed degrees per second.
 					transform.rotation = Quaternion.RotateTowards(transform.rotation ,q,rotationSpeed * Time.deltaTime);

@@ -28,7 +28,7 @@ public class Explosion : MonoBehaviour
         {
             other.SendMessage("AttackPos", this.transform.position, SendMessageOptions.DontRequireReceiver);
             // Enemies touching the inner box get damage type -2 and no knockback; all others get
-            // knockback and type -3.
+            // knockback and EXPLOSION.
             if (other.IsTouching(inner))
             {
                 other.gameObject.SendMessage("DamageTypes", -2, SendMessageOptions.DontRequireReceiver);
@@ -36,7 +36,7 @@ public class Explosion : MonoBehaviour
             else
             {
                 other.SendMessage("Knockback", knockback, SendMessageOptions.DontRequireReceiver);
-                other.SendMessage("DamageTypes", -3, SendMessageOptions.DontRequireReceiver);
+                other.SendMessage("DamageTypes", (int)Damages.EXPLOSION, SendMessageOptions.DontRequireReceiver);
             }
             if (playerID != -1)
                 other.SendMessage("setDamageId", playerID, SendMessageOptions.DontRequireReceiver);

@@ -37,7 +37,7 @@ public class FollowGroundBullet : MonoBehaviour {
 		this.enabled = true;
 		box.enabled = true;
 		dead = false;
-		initialAngle=base.transform.eulerAngles.z;
+		initialAngle=transform.eulerAngles.z;
 	}
 
 	public void setFlip(bool flip){
@@ -50,10 +50,10 @@ public class FollowGroundBullet : MonoBehaviour {
 
 	void OnDrawGizmosSelected(){
 		Gizmos.color = Color.green;
-		Gizmos.DrawRay (transform.position, (Vector2)new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized);
+		Gizmos.DrawRay (transform.position, new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized);
 
 		Gizmos.color = Color.red;
-		Gizmos.DrawRay (transform.position, Quaternion.Euler(new Vector3(0,0,90*-multFlip()))*(Vector2)new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized);
+		Gizmos.DrawRay (transform.position, Quaternion.Euler(new Vector3(0,0,90*-multFlip()))*new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized);
 	}
 
 	void OnTriggerEnter2D(Collider2D other){
@@ -65,7 +65,7 @@ public class FollowGroundBullet : MonoBehaviour {
 			dead = true;
 			// Random offset of up to 0.1 in x and 0.12 in y so repeated hit effects do not stack
 			// on one spot.
-			transform.position = new Vector2 (transform.position.x+1*Random.Range(-0.1f,0.1f), transform.position.y+1*Random.Range(-0.12f,0.12f));
+			transform.position = new Vector2 (transform.position.x+Random.Range(-0.1f,0.1f), transform.position.y+Random.Range(-0.12f,0.12f));
 			anim.SetTrigger ("Hit");
 		}
 	}
@@ -74,7 +74,7 @@ public class FollowGroundBullet : MonoBehaviour {
 		rigid.velocity=Vector2.zero;
 		box.enabled=false;
 		dead = true;
-		transform.position = new Vector2 (transform.position.x+1*Random.Range(-0.1f,0.1f), transform.position.y+1*Random.Range(-0.12f,0.12f));
+		transform.position = new Vector2 (transform.position.x+Random.Range(-0.1f,0.1f), transform.position.y+Random.Range(-0.12f,0.12f));
 		anim.SetTrigger ("Hit");
 	}
 
@@ -106,16 +106,16 @@ public class FollowGroundBullet : MonoBehaviour {
 				if (front) {
 					startedFollow = true;
 					nextPosFollowGround (front.point + front.normal * (box.size.y * .51f), front.normal);
-					initialAngle=base.transform.eulerAngles.z;
+					initialAngle=transform.eulerAngles.z;
 				} else {
 					// Otherwise it casts perpendicular to the current velocity, turned 90 degrees
 					// toward the ground side for the facing, with twice the speed term in its
 					// reach.
-					down = Physics2D.Raycast (transform.position, Quaternion.Euler (new Vector3 (0, 0, 90 * -multFlip ())) * (Vector2)new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized, box.size.y / 2 + (velocity*2) / 10, GroundMask);
+					down = Physics2D.Raycast (transform.position, Quaternion.Euler (new Vector3 (0, 0, 90 * -multFlip ())) * new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized, box.size.y / 2 + (velocity*2) / 10, GroundMask);
 					if (down) {
 						startedFollow = true;
 						nextPosFollowGround (down.point + down.normal * (box.size.y * .51f), down.normal);
-						initialAngle=base.transform.eulerAngles.z;
+						initialAngle=transform.eulerAngles.z;
 					} else {
 						AngularImpulse (transform.eulerAngles.z);
 					}
@@ -128,7 +128,7 @@ public class FollowGroundBullet : MonoBehaviour {
 					nextPosFollowGround (front.point + front.normal * (box.size.y * .51f), front.normal);
 					return;
 				} else {
-					down = Physics2D.Raycast (transform.position, Quaternion.Euler (new Vector3 (0, 0, 90 * -multFlip ())) * (Vector2)new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized, box.size.y / 2 + (velocity*2) / 10, GroundMask);
+					down = Physics2D.Raycast (transform.position, Quaternion.Euler (new Vector3 (0, 0, 90 * -multFlip ())) * new Vector2 (rigid.velocity.x, rigid.velocity.y).normalized, box.size.y / 2 + (velocity*2) / 10, GroundMask);
 					if (down) {
 						nextPosFollowGround (down.point + down.normal * (box.size.y * .51f), down.normal);
 					} else {
@@ -141,7 +141,7 @@ public class FollowGroundBullet : MonoBehaviour {
 				}
 				// More than 100 degrees of turning since it grabbed the surface ends the
 				// projectile, measured the short way round.
-				if(Mathf.Abs(Mathf.DeltaAngle(initialAngle, base.transform.eulerAngles.z))>100){
+				if(Mathf.Abs(Mathf.DeltaAngle(initialAngle, transform.eulerAngles.z))>100){
 					forceCollition();
 				}
 			}
@@ -169,14 +169,14 @@ public class FollowGroundBullet : MonoBehaviour {
 	}
 
 	public void AngularImpulse(float angle){
-		float rad = angle*Mathf.PI/180;
+		float rad = angle*Mathf.Deg2Rad;
 		float y = velocity * Mathf.Sin (rad);
 		float x = velocity * Mathf.Cos (rad);
 		rigid.velocity = new Vector2 (x*multFlip(),y);
 	}
 
 	public void AngularImpulseExtra(){
-		float rad = transform.eulerAngles.z*Mathf.PI/180;
+		float rad = transform.eulerAngles.z*Mathf.Deg2Rad;
 		float y = (velocity+box.size.x) * Mathf.Sin (rad);
 		float x = (velocity+box.size.x) * Mathf.Cos (rad);
 		rigid.velocity = new Vector2 (x*multFlip(),y);
@@ -185,12 +185,12 @@ public class FollowGroundBullet : MonoBehaviour {
 	private void cambiarAnguloNormal(Vector2 normal){
 		float angulo;
 		if (multFlip () > 0) {
-			angulo = Mathf.Atan2 (normal.y, normal.x)*180/Mathf.PI;
+			angulo = Mathf.Atan2 (normal.y, normal.x)*Mathf.Rad2Deg;
 			changeRotation (angulo - 90);
 		} else {
 			// Mirrors the normal angle when facing left because the y rotation of 180 flips local
 			// x. A flat floor normal at 90 degrees gives z 0 either way.
-			angulo = 180 - Mathf.Atan2 (normal.y, normal.x)*180/Mathf.PI;
+			angulo = 180 - Mathf.Atan2 (normal.y, normal.x)*Mathf.Rad2Deg;
 			changeRotation (angulo - 90);
 		}
 	}

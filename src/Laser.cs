@@ -91,7 +91,7 @@ public class Laser : MonoBehaviour
 		}
         if (spark != null)
         {
-            sparkC = (GameObject)Instantiate(spark, transform.position, Quaternion.identity);
+            sparkC = Instantiate(spark, transform.position, Quaternion.identity);
             sparkC.transform.parent = transform;
             sparkC.transform.localEulerAngles = new Vector3(0, 0, 0);
             sparkC.SetActive(false);
@@ -164,8 +164,6 @@ public class Laser : MonoBehaviour
 			// The slow end grows by slowVelocity per second while it is held, the beam hits nothing
 			// and it is still shorter than distance.
 			if (slowEnd.transform.parent != null && Vector3.Distance (slowEnd.transform.localPosition, Vector3.zero) <= distance && hitId==-1) {
-				float x = slowVelocity * Mathf.Cos (this.transform.eulerAngles.z * Mathf.PI / 180);
-				float y = slowVelocity * Mathf.Sin (this.transform.eulerAngles.z * Mathf.PI / 180);
 				slowEnd.transform.localPosition = Vector2.right * (slowEnd.transform.localPosition.magnitude + slowVelocity * Time.deltaTime);
 			}
 			// After secondsToStop the end is unparented and stays put while the origin moves
@@ -174,8 +172,8 @@ public class Laser : MonoBehaviour
 				if(slowEnd.transform.parent!=null){
 					slowEnd.transform.parent=null;
 				}
-				float x = slowVelocity * Mathf.Cos (this.transform.eulerAngles.z * Mathf.PI / 180);
-				float y = slowVelocity * Mathf.Sin (this.transform.eulerAngles.z * Mathf.PI / 180);
+				float x = slowVelocity * Mathf.Cos (this.transform.eulerAngles.z * Mathf.Deg2Rad);
+				float y = slowVelocity * Mathf.Sin (this.transform.eulerAngles.z * Mathf.Deg2Rad);
 				transform.position = new Vector3(transform.position.x+x*Time.deltaTime,transform.position.y+y*Time.deltaTime,transform.position.z);
 				if(Vector3.Distance(transform.position,slowEnd.transform.position)<=0.1f){
 					Destroy(slowEnd);
@@ -226,7 +224,7 @@ public class Laser : MonoBehaviour
 				hitId = -1;
 			for (int i = 0; i < hits.Length; i++)
 			{
-				Vector2 dirHR = new Vector2 (Mathf.Cos (transform.eulerAngles.z * Mathf.PI / 180), Mathf.Sin (transform.eulerAngles.z * Mathf.PI / 180));
+				Vector2 dirHR = new Vector2 (Mathf.Cos (transform.eulerAngles.z * Mathf.Deg2Rad), Mathf.Sin (transform.eulerAngles.z * Mathf.Deg2Rad));
 				// Ground hit from behind, where its normal is within 95 degrees of the beam
 				// direction, is passed through so the beam can leave ground it starts inside. Hits
 				// with a PlatformEffector2D never stop the beam.
@@ -285,8 +283,8 @@ public class Laser : MonoBehaviour
 				if(push && rigidB!=null){
 					// The force goes along the beam and is added every frame the target is hit, so
 					// its effect depends on the frame rate.
-					float y = pushQuantity * Mathf.Sin (this.transform.eulerAngles.z * Mathf.PI / 180);
-					float x = pushQuantity * Mathf.Cos (this.transform.eulerAngles.z * Mathf.PI / 180);
+					float y = pushQuantity * Mathf.Sin (this.transform.eulerAngles.z * Mathf.Deg2Rad);
+					float x = pushQuantity * Mathf.Cos (this.transform.eulerAngles.z * Mathf.Deg2Rad);
 					rigidB.AddForce(new Vector2(x,y));
 				}
 					
