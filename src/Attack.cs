@@ -22,7 +22,7 @@ public class Attack : MonoBehaviour {
 	/// <summary>
 	/// rate is resets per second; 4 gives one reset every 0.25 s. Zero or less means no resets.
 	/// </summary>
-	float timeRate{ get { if( rate <= 0) return 0f; return 1f / (float)rate;} }
+	float timeRate{ get { if( rate <= 0) return 0f; return 1f / rate;} }
 
 	void Update()
 	{

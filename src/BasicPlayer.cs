@@ -290,7 +290,7 @@ public class BasicPlayer : MonoBehaviour {
 	public void setDead () {
 		setOut ();
 		if (respawnPrefab != null) {
-			respawn = ((GameObject)Instantiate (respawnPrefab, transform.position, Quaternion.identity)).GetComponent<Respawn> ();
+			respawn = Instantiate (respawnPrefab, transform.position, Quaternion.identity).GetComponent<Respawn> ();
 			respawn.player = this;
 		}
 	}

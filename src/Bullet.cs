@@ -102,7 +102,7 @@ public class Bullet : MonoBehaviour {
 		box.enabled = false;
 		// Small random jitter, up to 0.1 in x and 0.12 in y, so repeated hit effects don't stack
 		// exactly.
-		transform.position = new Vector2( transform.position.x + 1 * Random.Range(-0.1f,0.1f),transform.position.y + 1 * Random.Range(-0.12f,0.12f));
+		transform.position = new Vector2( transform.position.x + Random.Range(-0.1f,0.1f),transform.position.y + Random.Range(-0.12f,0.12f));
 		transform.eulerAngles = new Vector3(0,0,0);
 		anim.SetTrigger("Hit");
 		hit = true;
@@ -125,7 +125,7 @@ public class Bullet : MonoBehaviour {
 				transform.localScale = new Vector3(-transform.localScale.x,transform.localScale.y, transform.localScale.z);
 			}
 		}
-		else if(!flip)
+		else
 		{
 			if(transform.localScale.x < 0)
 			{

@@ -45,7 +45,7 @@ public class BulletManager : MonoBehaviour {
 
 			int n = database.getNumberOfInstances (i);
 			for (int j = 0; j < n; j++) {
-				GameObject aux = Instantiate(g) as GameObject;
+				GameObject aux = Instantiate(g);
 				aux.transform.SetParent (this.transform);
 				aux.SetActive(false);
 				bI.instances.Add (aux);

@@ -76,7 +76,7 @@ public class CreditsRock : MonoBehaviour
         {
             // The int overload gives angles 30 to 149 degrees, always upward.
             float angle = Random.Range(30, 150);
-            GameObject bounty = Instantiate(getSpawn(), transform.position, Quaternion.identity) as GameObject;
+            GameObject bounty = Instantiate(getSpawn(), transform.position, Quaternion.identity);
             Credits c = bounty.GetComponentInChildren<Credits>();
             c.move(angle, velBounty);
 

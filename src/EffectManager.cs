@@ -27,7 +27,7 @@ public class EffectManager : MonoBehaviour {
 
 				effects [auxEM.Length] = new EffectMan ();
 				effects [auxEM.Length].id = j;
-				effects [auxEM.Length].g = Instantiate (database.effects [j].effect) as GameObject;
+				effects [auxEM.Length].g = Instantiate (database.effects [j].effect);
 				effects [auxEM.Length].g.transform.SetParent (this.transform);
 				effects [auxEM.Length].g.SetActive (false);
 				effects [auxEM.Length].effect = effects [auxEM.Length].g.GetComponent<Effect> ();

@@ -92,7 +92,7 @@ public class PlayerEvents : MonoBehaviour {
 	{
 		// Box prefabs are indexed from weapon 2, so currentWeapon must be at least 2 here. The
 		// player falls back to weapon 1 afterwards.
-		GameObject go = (GameObject)GameObject.Instantiate(player.boxes[player.currentWeapon - 2], shooter.transform.position,Quaternion.identity);
+		GameObject go = Instantiate(player.boxes[player.currentWeapon - 2], shooter.transform.position,Quaternion.identity);
 		PickupableWeapon pw = go.transform.GetChild(0).GetComponent<PickupableWeapon>();
 		pw.ammo = player.ammo;
 		pw.maxAmmo = false;

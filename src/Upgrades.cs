@@ -86,18 +86,18 @@ public class Upgrades : ScriptableObject
             Weapon w = new Weapon();
             // Single weapons use their enum index as the id.
             w.id = i;
-            w.name = (PlayerWeapon.Weapon)(int)vals.GetValue(i) + string.Empty;
+            w.name = (PlayerWeapon.Weapon)vals.GetValue(i) + string.Empty;
 
-            bool finally1 = true;
+            bool add = true;
             for(int j=0;j<weapons.Count;j++)
             {
                 if(weapons[j].id == w.id)
                 {
-                    finally1 = false;
+                    add = false;
                     break;
                 }
             }
-            if (finally1)
+            if (add)
                 weapons.Add(w);
         }
 
@@ -110,18 +110,18 @@ public class Upgrades : ScriptableObject
                 // Combination ids are i * 10 + j with j >= i, e.g. 2 and 3 give 23; with ten or
                 // more enum values these ids would collide with other entries.
                 w.id = i * 10 + j;
-                w.name = (PlayerWeapon.Weapon)(int)vals.GetValue(i) + " + " + (PlayerWeapon.Weapon)(int)vals.GetValue(j);
+                w.name = (PlayerWeapon.Weapon)vals.GetValue(i) + " + " + (PlayerWeapon.Weapon)vals.GetValue(j);
 
-                bool finally1 = true;
+                bool add = true;
                 for (int z = 0; z < weapons.Count; z++)
                 {
                     if (weapons[z].id == w.id)
                     {
-                        finally1 = false;
+                        add = false;
                         break;
                     }
                 }
-                if (finally1)
+                if (add)
                     weapons.Add(w);
             }
         }

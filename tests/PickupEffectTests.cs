@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// Pickups (job 16) and effects and sound (job 18).
+/// Pickups, and effects and sound.
 public class PickupEffectTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }
