@@ -59,7 +59,7 @@ public class ControllerMenu : MonoBehaviour {
 		get {return currentAction.Method.Name == "actSupMenu";}
 	}
 	private int selectedPlayer;
-	private float 	TimeDeltaTime;
+	private float 	realDeltaTime;
 	private float 	deltaTime,		//Used to control the blink time
 					deltaAxis,
 					savedTime;
@@ -81,7 +81,7 @@ public class ControllerMenu : MonoBehaviour {
 	
 	void Update () {
 		deltaTime +=  Time.realtimeSinceStartup - savedTime;
-		TimeDeltaTime = Time.realtimeSinceStartup - savedTime;
+		realDeltaTime = Time.realtimeSinceStartup - savedTime;
 		currentAction();
 		savedTime = Time.realtimeSinceStartup;
 	}
@@ -267,7 +267,6 @@ public class ControllerMenu : MonoBehaviour {
 				}
 			}
 		}
-		ControllerPollingInfo lastItem = dataToAssign [0];
 
 		switch (cursor) {
 			case 0:
@@ -575,7 +574,7 @@ public class ControllerMenu : MonoBehaviour {
 
 	bool canChangeOption(){
 		bool startHolding = deltaAxis == 0;
-		deltaAxis +=TimeDeltaTime;
+		deltaAxis +=realDeltaTime;
 		if(deltaAxis > cursorTime){
 			deltaAxis -= cursorTime / 4;
 			return true;

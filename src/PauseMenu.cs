@@ -39,7 +39,7 @@ public class PauseMenu : MonoBehaviour
     /// <summary>
     /// Real seconds elapsed since the previous Update, used by canChangeOption for stick repeat.
     /// </summary>
-    float TimeDeltaTime;
+    float realDeltaTime;
     float deltaEspera;
     float savedTime;
 
@@ -87,7 +87,7 @@ public class PauseMenu : MonoBehaviour
         // Sample the real-time delta before running the state and store savedTime after it. That
         // way each frame counts only the time since the previous frame.
         deltaTime += Time.realtimeSinceStartup - savedTime;
-        TimeDeltaTime = Time.realtimeSinceStartup - savedTime;
+        realDeltaTime = Time.realtimeSinceStartup - savedTime;
         currentAction();
 
         savedTime = Time.realtimeSinceStartup;
@@ -324,7 +324,7 @@ public class PauseMenu : MonoBehaviour
         // happens only after a release.
         bool firstTime = deltaTimeAxis == 0;
 
-        deltaTimeAxis += TimeDeltaTime;
+        deltaTimeAxis += realDeltaTime;
         if (deltaTimeAxis > cursorWaitTime)
         {
             deltaTimeAxis -= cursorWaitTime / 4;

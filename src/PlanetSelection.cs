@@ -116,7 +116,7 @@ public class PlanetSelection : MonoBehaviour
                 camShake.Vibrato = 10;
                 camShake.Smoothness = 0.2f;
                 camShake.Randomness = 0.1f;
-                camShake.Duration = 1f * transitionTime;
+                camShake.Duration = transitionTime;
                 camShake.Shake();
             }
 

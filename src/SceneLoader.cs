@@ -20,8 +20,8 @@ public class SceneLoader : MonoBehaviour {
 
 	private List<GameObject> gokhans;
 
-	private float delta1 = 0;
-	private float delta2 = 0;
+	private float fadeIn = 0;
+	private float fadeOut = 0;
 
 	private bool finishing = false;
 
@@ -66,24 +66,24 @@ public class SceneLoader : MonoBehaviour {
 			
 			if(!finishing)
 			{
-				delta1 = Mathf.Clamp(delta1+Time.deltaTime,0,1);
-				loadingText.color = new Color(loadingText.color.r,loadingText.color.g,loadingText.color.b,delta1);
+				fadeIn = Mathf.Clamp(fadeIn+Time.deltaTime,0,1);
+				loadingText.color = new Color(loadingText.color.r,loadingText.color.g,loadingText.color.b,fadeIn);
 				
 				foreach(GameObject go in gokhans)
 				{
 					
-					go.SendMessage("toAlpha",delta1, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("toAlpha",fadeIn, SendMessageOptions.DontRequireReceiver);
 					
 				}
 			}else
 			{
-				delta2 = Mathf.Clamp(delta2+Time.deltaTime,0,1);
-				loadingText.color = new Color(loadingText.color.r,loadingText.color.g,loadingText.color.b,1-delta2);
+				fadeOut = Mathf.Clamp(fadeOut+Time.deltaTime,0,1);
+				loadingText.color = new Color(loadingText.color.r,loadingText.color.g,loadingText.color.b,1-fadeOut);
 
 				foreach(GameObject go in gokhans)
 				{
 					
-					go.SendMessage("toAlpha",1-delta2, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("toAlpha",1-fadeOut, SendMessageOptions.DontRequireReceiver);
 					
 				}
 			}
@@ -124,7 +124,7 @@ public class SceneLoader : MonoBehaviour {
 			}
 		}
 
-		// The extra second lets delta2 reach 1, so the fade-out finishes before the scene
+		// The extra second lets fadeOut reach 1, so the fade-out finishes before the scene
 		// activates.
 		yield return new WaitForSeconds(1f);
 		if (GameManager.gManager != null) {

@@ -7,7 +7,7 @@ public class Value : MonoBehaviour {
 	/// <summary>
 	/// Meant as a slider callback; concatenating with an empty string turns the float into text.
 	/// </summary>
-	public void setValue(Slider t2) {
-		t1.text = t2.value + string.Empty;
+	public void setValue(Slider slider) {
+		t1.text = slider.value + string.Empty;
 	}
 }
