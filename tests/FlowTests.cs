@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// Loading, planet selection, the shop and the pause menu (jobs 3 to 6).
+/// Loading, planet selection, the shop and the pause menu.
 public class FlowTests
 {
 	static int Scene { get { return SceneManager.GetActiveScene().buildIndex; } }

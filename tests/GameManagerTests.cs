@@ -4,7 +4,7 @@ using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine;
 using Xunit;
 
-/// Saved progress (job 8) and the game manager (job 9).
+/// Saved progress and the game manager.
 public class GameManagerTests
 {
 	static GameManager gm { get { return GameManager.gManager; } }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// The stage driver (job 7): HUD, second player, chunks, game over, stage clear and culling.
+/// The stage driver: HUD, second player, chunks, game over, stage clear and culling.
 public class StageTests
 {
 	static CameraManager Level()
